@@ -121,7 +121,7 @@ namespace AgentUtil
                     dealerSocket.Connect(DealerAddress);
                     dealerSocketConnected = true;
                     // Any frame on the bound dealer ends the receiver loop without reconnecting.
-                    dealerSocket.SendFrameEmpty(dontWait: false);
+                    dealerSocket.SendFrameEmpty(false);
                 }
                 catch (EndpointNotFoundException)
                 {

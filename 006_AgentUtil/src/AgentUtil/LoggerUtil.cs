@@ -48,9 +48,25 @@ namespace AgentUtil
             return strDateLine;
         }
 
+        /// <summary>
+        /// A message that is no format string (a brace in a file name or an exception text) is
+        /// written as it is, followed by its arguments.
+        /// </summary>
+        private static string FormatMessage(string format, object[] args)
+        {
+            try
+            {
+                return string.Format(format, args);
+            }
+            catch (FormatException)
+            {
+                return format + " " + string.Join(" ", args);
+            }
+        }
+
         public static void DebugLog(string format, params object[] args)
         {
-            DebugLog(string.Format(format, args));
+            DebugLog(FormatMessage(format, args));
         }
 
         public static void DebugLog(string inputstring)
@@ -78,7 +94,7 @@ namespace AgentUtil
 
         public static void ErrorLog(string format, params object[] args)
         {
-            ErrorLog(string.Format(format, args));
+            ErrorLog(FormatMessage(format, args));
         }
 
         public static void ErrorLog(string inputstring)
@@ -103,7 +119,7 @@ namespace AgentUtil
 
         public static void InfoLog(string format, params object[] args)
         {
-            InfoLog(string.Format(format, args));
+            InfoLog(FormatMessage(format, args));
         }
 
         public static void InfoLog(string inputstring)

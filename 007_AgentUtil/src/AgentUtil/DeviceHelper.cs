@@ -108,7 +108,7 @@ namespace AgentUtil
         /// </summary>
         /// <param name="className"></param>
         /// <returns></returns>
-        private static int GetDeviceEnumClass(string className, string classDescription, string deviceInstancePath, DeviceInfoData deviceInfoData)
+        private static int GetDeviceEnumClass(string className, string classDescription, string deviceInstancePath, DeviceInfoData deviceInfoData, SafeDeviceInfoSetHandle deviceInfoSet)
         {
             DeviceClasEnum deviceClasEnum = DeviceClasEnum.EM_DEVICECLASS_UNKNOWN;
 
@@ -212,8 +212,8 @@ namespace AgentUtil
                 else if (string.Equals(className, CLASSNAME_PORTS, StringComparison.OrdinalIgnoreCase)
                     || string.Equals(classDescription, CLASSNAME_PORTS, StringComparison.OrdinalIgnoreCase))
                 {
-                    // A fresh set of all present devices is opened only to read the service name.
-                    // deviceInfoData comes from the caller's set and is used with this new handle.
+                    // The service name is read from the caller's set, the one deviceInfoData
+                    // belongs to; SetupAPI fails the read on any other set.
                     SafeDeviceInfoSetHandle handle = null;
 
                     try
@@ -224,7 +224,7 @@ namespace AgentUtil
                         handle = NativeMethods.SetupDiGetClassDevs(ref classGuid, null, IntPtr.Zero, SetupDiGetClassDevsFlags.Present | SetupDiGetClassDevsFlags.AllClasses);
 
                         string serviceName = "";
-                        IntPtr serviceNamePtr = GetDeviceProperty(handle, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_SERVICE);
+                        IntPtr serviceNamePtr = GetDeviceProperty(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_SERVICE);
                         serviceName = new StringBuilder(IntPtrToString(serviceNamePtr)).ToString();
 
                         // Ports devices are split by driver service: serial and usbser mean COM,
@@ -779,7 +779,7 @@ namespace AgentUtil
                         SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC));
                     string deviceInstanceId = GetDeviceInstanceId(handle, deviceInfoData);
 
-                    if (GetDeviceEnumClass(className, classDescription, deviceInstanceId, deviceInfoData)
+                    if (GetDeviceEnumClass(className, classDescription, deviceInstanceId, deviceInfoData, handle)
                         == (int)DeviceClasEnum.EM_DEVICECLASS_DISKDRIVE)
                     {
                         if (deviceInstanceId.Contains("VID_") || deviceInstanceId.Contains("VEN_")
@@ -800,7 +800,7 @@ namespace AgentUtil
                         SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC));
                     string deviceInstancePath = GetDeviceInstanceId(handle, deviceInfoData);
                     int deviceTypeId = GetDeviceEnumClass(className, classDescription,
-                        deviceInstancePath, deviceInfoData);
+                        deviceInstancePath, deviceInfoData, handle);
 
                     // A filter of 0 means any monitored type; otherwise only the exact type. In
                     // both cases an unknown type (0 or less) is dropped.
@@ -992,7 +992,7 @@ namespace AgentUtil
                         string classDescription = Marshal.PtrToStringAuto(GetDeviceProperty(handle, deviceInfoData,
                             SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC));
                         int deviceTypeId = GetDeviceEnumClass(className, classDescription,
-                            deviceInstanceId, deviceInfoData);
+                            deviceInstanceId, deviceInfoData, handle);
 
                         if (deviceTypeId > 0)
                         {
