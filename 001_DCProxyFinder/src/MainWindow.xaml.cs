@@ -117,6 +117,10 @@ namespace DCProxyFinder {
         private void Window_Loaded(object sender, RoutedEventArgs e) {
             
             Global_Data.Initialize();
+            if (Global_Data.r_AgentRegistry != null)
+            {
+                CheckRebradingStatus();
+            }
 
             // Get Height and Width of primary Screen and set the Width and Height of the window
             var width = SystemParameters.PrimaryScreenWidth;
@@ -218,6 +222,7 @@ namespace DCProxyFinder {
                 {
                     txt_Error_Block.Text = "Enter a valid Port number!";
                     txt_Error_Block.Visibility = Visibility.Visible;
+                    errorGrid.Visibility = Visibility.Visible;
                     return;
                 }
 
@@ -246,9 +251,8 @@ namespace DCProxyFinder {
                 }
             }
 
-            // A successful response returns the status name "OK", which matches here regardless of
-            // case.
-            if (_Result.ToLower().Contains("ok"))
+            // A successful response returns the status name "OK"; any other text is an error message.
+            if (_Result.Equals("OK"))
             {
                 if (pDetails != null)
                 {
@@ -280,6 +284,7 @@ namespace DCProxyFinder {
 
                     txt_Error_Block.Text = str;
                     txt_Error_Block.Visibility = Visibility.Visible;
+                    errorGrid.Visibility = Visibility.Visible;
                     txt_Error_Block.HorizontalAlignment = HorizontalAlignment.Center;
                     txt_Error_Block.VerticalAlignment = VerticalAlignment.Center;
 

@@ -270,7 +270,7 @@ namespace DCProxyFinder.Model {
         {
             ProxyDetails _proxyDetails = null;
 
-            WebProxy proxy = new WebProxy();
+            IWebProxy proxy = WebRequest.GetSystemWebProxy();
 
             Uri _result = proxy.GetProxy(resource);
             if (_result != resource)

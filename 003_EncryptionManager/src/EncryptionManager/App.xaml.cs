@@ -22,7 +22,7 @@ namespace EncryptionManager
                     if (e.Args[i] == "/bpm") 
                     {
                         BitLockerPwdMgr bitLockerPwdMgr = new BitLockerPwdMgr();
-                        bitLockerPwdMgr.Show();
+                        bitLockerPwdMgr.ShowDialog();
                     }
                 }
             }
