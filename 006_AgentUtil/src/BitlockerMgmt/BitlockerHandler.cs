@@ -768,7 +768,7 @@ namespace BitlockerMgmt
                 AgentUtil.LoggerUtil.DebugLog("IsDriveAlreadyProtected : Keys Available : {0}", keysString);
 
                 // TPM
-                isDriveAlreadyProtected = isDriveAlreadyProtected | availableKeyProtectors.Contains((uint)KeyProtectorType.TPM);
+                isDriveAlreadyProtected = isDriveAlreadyProtected | availableKeyProtectors.Contains((uint)KeyProtectorType.TPM_Only);
                 AgentUtil.LoggerUtil.DebugLog("IsDriveAlreadyProtected : isDriveAlreadyProtected | TPM : {0}", isDriveAlreadyProtected);
 
                 // TPM_And_Pin
@@ -1271,7 +1271,7 @@ namespace BitlockerMgmt
                 {
                     AgentUtil.LoggerUtil.DebugLog("LoadRecoveryKeyInformationList : Drive Letter : {0}", entry.Key);
 
-                    keyProtectorType = (uint)KeyProtectorType.NumericalPassword;
+                    keyProtectorType = (uint)KeyProtectorType.Numerical_Password;
                     KeyProtectors = null;
                     managementObject = entry.Value;
                     GetKeyProtectors(managementObject, ref keyProtectorType, ref KeyProtectors);
@@ -1386,7 +1386,7 @@ namespace BitlockerMgmt
 
                     Dictionary<string, string> RecoveryInformation = new Dictionary<string, string>();
 
-                    keyProtectorType = (uint)KeyProtectorType.NumericalPassword;
+                    keyProtectorType = (uint)KeyProtectorType.Numerical_Password;
                     KeyProtectors = null;
                     managementObject = entry.Value;
                     GetKeyProtectors(managementObject, ref keyProtectorType, ref KeyProtectors);

@@ -58,9 +58,9 @@ namespace BitlockerMgmt
                 drive_size = "Unknown";
                 drive_size_in_bytes = 0;
                 // DriveType here resolves through System.IO, which this file imports.
-                drive_type = (int) DriveType.Unknown;
+                drive_type = (int) System.IO.DriveType.Unknown;
                 encryption_flags = (int) BitlockerPhysicalDriveEncryptionFlags.None;
-                encryption_method = (int) BitlockerPhysicalDriveEncryptionMethod.None;
+                encryption_method = (int) EncryptionMethod.None;
                 encryption_percentage = 0;
                 is_autounlock_enabled = false;
                 lock_status = (int) BitlockerLockStatus.Unlocked;
