@@ -6,7 +6,7 @@ namespace DeviceTempAccess {
     /// <summary>
     /// ApplyCode
     /// </summary>
-    public class ApplyCode : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector {
+    public partial class ApplyCode : System.Windows.Controls.UserControl {
 
         private bool process_request_in_progress;
         private static string drop_file_string = "Drop Files Here...";
@@ -14,48 +14,6 @@ namespace DeviceTempAccess {
         private static string textblock_dropfileName_defaultTxt = @"Example: C:\Users\User1\Downloads\TA.tac";
            
 
-        
-        #line 17 "..\..\ApplyCode.xaml"
-        internal System.Windows.Controls.Label lbl_TmpAccessFilePath;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 36 "..\..\ApplyCode.xaml"
-        internal System.Windows.Controls.TextBox textblock_dropfileName;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 85 "..\..\ApplyCode.xaml"
-        internal System.Windows.Controls.TextBlock textblock_FileAlert;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 49 "..\..\ApplyCode.xaml"
-        internal System.Windows.Controls.TextBlock textBlock_alternative;    
-        #line default
-        #line hidden
-
-        
-        #line 63 "..\..\ApplyCode.xaml"
-        internal System.Windows.Controls.Button Button_browse_file;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 79 "..\..\ApplyCode.xaml"
-        internal System.Windows.Controls.Button button_ApplyCode;
-        
-        #line default
-        #line hidden
-        
-        private bool _contentLoaded;
 
         /// <summary>
         /// ApplyCode
@@ -220,78 +178,5 @@ namespace DeviceTempAccess {
             }
         }
 
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/uesDeviceTempAccess;component/applycode.xaml", System.UriKind.Relative);
-            
-            #line 1 "..\..\ApplyCode.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-            #line default
-            #line hidden
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch(connectionId) {
-                case 1:
-                    
-                    #line 10 "..\..\ApplyCode.xaml"
-                    ((DeviceTempAccess.ApplyCode)(target)).Loaded += new System.Windows.RoutedEventHandler(this.ApplyCode_Loaded);
-                    
-                    #line default
-                    #line hidden
-                    break;
-                case 2:
-                    this.lbl_TmpAccessFilePath = ((System.Windows.Controls.Label)(target));
-                    break;
-                case 3:
-                    this.textblock_dropfileName = ((System.Windows.Controls.TextBox)(target));
-                    
-                    #line 36 "..\..\ApplyCode.xaml"
-                    this.textblock_dropfileName.GotFocus += new System.Windows.RoutedEventHandler(this.textblock_dropfileName_GotFocus);
-                    
-                    #line default
-                    #line hidden
-                    break;
-                case 4:
-                    this.textblock_FileAlert = ((System.Windows.Controls.TextBlock)(target));
-                    break;
-                case 5:
-                    this.textBlock_alternative = ((System.Windows.Controls.TextBlock)(target));
-                    break;
-                case 6:
-                    this.Button_browse_file = ((System.Windows.Controls.Button)(target));
-                    
-                    #line 63 "..\..\ApplyCode.xaml"
-                    this.Button_browse_file.Click += new System.Windows.RoutedEventHandler(this.Button_browse_file_Click);
-                    
-                    #line default
-                    #line hidden
-                    break;
-                case 7:
-                    this.button_ApplyCode = ((System.Windows.Controls.Button)(target));
-                    
-                    #line 79 "..\..\ApplyCode.xaml"
-                    this.button_ApplyCode.Click += new System.Windows.RoutedEventHandler(this.Button_ApplyCode_Click);
-                    
-                    #line default
-                    #line hidden
-                    break;
-                default:
-                    this._contentLoaded = true;
-                    break;
-            }
-        }
     }
 }

@@ -197,10 +197,10 @@ namespace DeviceTempAccess
                         }
                         else
                         {
-                            // The class ids are powers of two listed in ascending order after "All
-                            // Devices", so the exponent plus one is the combo index. Example: 4
-                            // (CD-ROM) is 2^2, giving index 3.
-                            LoadDeviceClassComboBox(GetIndexOfPower2(device_class_id) + 1);
+                            // The class ids are powers of two, but the list skips 2^17 and 2^18, so
+                            // the type is selected by its id rather than by its exponent.
+                            LoadDeviceClassComboBox();
+                            comboBox_deviceTypes.SelectedValue = device_class_id;
                         }
                     }
                     else
@@ -352,7 +352,7 @@ namespace DeviceTempAccess
                 // entity-like '&' or '#' codes, script-style calls, runs of brackets, http/ftp
                 // URLs and quoted name=value pairs. The final class limits the permitted
                 // characters.
-                Regex regexInput = new Regex(@"^(?!.*[.:]{2})(?!.*(%\w+%\w+){1})(?!.*([&#]\w{2,7}(;)*){1})(?!.*((alert)|(prompt)|(script)|(confirm)|(void))[()\?`])(?!.*([\[\]]{3}|([\[\]](\s)*[\[\]](\s)*[\[\]])))(?!.*((ht|f)tp(s)*:\/\/))(?!.*(['""`\s]+\w['""`\s]*=['""`\s]*\w['""`\s]*))[\w\s\+\?\!,;`~\(\)@'&""%.\-:^_*'|./\\=\$\[\]\{\}\\u0080-\\uFFFF]+$");
+                Regex regexInput = new Regex(@"^(?!.*[.:]{2})(?!.*(%\w+%\w+){1})(?!.*([&#]\w{2,7}(;)*){1})(?!.*((alert)|(prompt)|(script)|(confirm)|(void))[()\?`])(?!.*([\[\]]{3}|([\[\]](\s)*[\[\]](\s)*[\[\]])))(?!.*((ht|f)tp(s)*:\/\/))(?!.*(['""`\s]+\w['""`\s]*=['""`\s]*\w['""`\s]*))[\w\s\+\?\!,;`~\(\)@'&""%.\-:^_*'|./\\=\$\[\]\{\}\u0080-\uFFFF]+$");
 
                 // Trailing line breaks are removed before matching and measuring, so the final
                 // newline of the box counts neither against the pattern nor against the length.

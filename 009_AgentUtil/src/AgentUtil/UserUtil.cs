@@ -581,6 +581,28 @@ namespace AgentUtil
             LoggerUtil.DebugLog("@@@ End of GetUserDetails @@@");
         }
 
+        /// <summary>
+        /// The computer name, and whether the machine is joined to a domain (WMI
+        /// Win32_ComputerSystem.PartOfDomain; false when it can't be read).
+        /// </summary>
+        public static void GetComputerNameSpace(ref string computerNameSpace, ref bool isDomain)
+        {
+            computerNameSpace = Environment.MachineName;
+            isDomain = false;
+            try
+            {
+                using (System.Management.ManagementObject computerSystem = new System.Management.ManagementObject("Win32_ComputerSystem.Name='" + computerNameSpace + "'"))
+                {
+                    isDomain = (bool)computerSystem["PartOfDomain"];
+                }
+            }
+            catch (Exception e)
+            {
+                LoggerUtil.ErrorLog("GetComputerNameSpace : Exception Caught : {0}\n{1}", e.Message, e.StackTrace);
+            }
+            LoggerUtil.DebugLog("GetComputerNameSpace : {0} : Domain joined : {1}", computerNameSpace, isDomain);
+        }
+
         #endregion User Session Pertaining Stuffs
 
         #endregion
