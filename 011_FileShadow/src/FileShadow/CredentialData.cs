@@ -83,7 +83,7 @@ namespace FileShadow
                 if (File.Exists(GlobalVariables.agentDirectoryPath + "device\\fs\\C\\" + fileName + ".json"))
                 {
                     string data = FileUtil.ConvertFileToString(GlobalVariables.agentDirectoryPath + "device\\fs\\C\\" + fileName + ".json");
-                    data = ClientAuthHandlerUtil.Aes256Decrypt(data);
+                    data = ClientAuthHandlerUtil.Aes256DecryptS(data);
                     cD = JsonConvert.DeserializeObject<CredentialData>(data);
                 }
                 // Any exception thrown while reading the main file goes to the catch below, so in
@@ -91,7 +91,7 @@ namespace FileShadow
                 if (cD == null && File.Exists(GlobalVariables.agentDirectoryPath + "device\\fs\\C\\" + fileName + ".json_tmp"))
                 {
                     string data = FileUtil.ConvertFileToString(GlobalVariables.agentDirectoryPath + "device\\fs\\C\\" + fileName + ".json_tmp");
-                    data = ClientAuthHandlerUtil.Aes256Decrypt(data);
+                    data = ClientAuthHandlerUtil.Aes256DecryptS(data);
                     cD = JsonConvert.DeserializeObject<CredentialData>(data);
                 }
             }
