@@ -123,6 +123,12 @@ namespace selfserviceportal
         /// This is a mutable static, so its value can change at run time after start-up.
         /// </summary>
         public static int MAX_REQUEST_COUNT = 2;
+        // A package's last operation (lastOperation) and its result (Status_int).
+        public const int ins_operation = 0;
+        public const int mode_operation = 1;
+        public const int unins_operation = 2;
+        public const int success_operation = 0;
+        public const int failed_operation = 1;
         #region UMAgentNativeInterface DLL Import
         /// <summary>
         /// Cdecl and Unicode marshalling must match the exports of selfservicedll.dll. The methods

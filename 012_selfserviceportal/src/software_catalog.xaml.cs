@@ -215,8 +215,8 @@ namespace selfserviceportal
             // through HKCU of this process.
             UIntPtr hkeyRu = UIntPtr.Zero;
             UIntPtr subKeyPtr = UIntPtr.Zero;
-            processutils.RegOpenCurrentUser(global_data.KEY_ALL_ACCESS, out hkeyRu);
-            if (processutils.RegOpenKeyEx(global_data.gv_UserHive, keyName2, 0, global_data.KEY_ALL_ACCESS, out subKeyPtr) == 0)
+            processutils.RegOpenCurrentUser(processutils.KEY_ALL_ACCESS, out hkeyRu);
+            if (processutils.RegOpenKeyEx(global_data.gv_UserHive, keyName2, 0, processutils.KEY_ALL_ACCESS, out subKeyPtr) == 0)
             {
                 processutils.RegDeleteValue(subKeyPtr, "SSPUserMetaData");
             }
@@ -280,8 +280,8 @@ namespace selfserviceportal
                 string retSubKey = string.Empty;
                 IntPtr infosize = IntPtr.Zero;
                 Microsoft.Win32.RegistryValueKind regType = Microsoft.Win32.RegistryValueKind.Unknown;
-                processutils.RegOpenCurrentUser(global_data.KEY_ALL_ACCESS, out hkeyRu);
-                if (processutils.RegOpenKeyEx(global_data.gv_UserHive, keyName, 0, global_data.KEY_ALL_ACCESS, out subKeyPtr) == 0)
+                processutils.RegOpenCurrentUser(processutils.KEY_ALL_ACCESS, out hkeyRu);
+                if (processutils.RegOpenKeyEx(global_data.gv_UserHive, keyName, 0, processutils.KEY_ALL_ACCESS, out subKeyPtr) == 0)
                 {
                     int nSize = 0;
                     // The first call passes no buffer and only returns the value size. A size of 0
@@ -713,14 +713,8 @@ namespace selfserviceportal
                 }
             }
 
-            foreach (String searchCol in global_data.swCatalogdbcolumns)
-            {
-                //action is not shown in the combo box
-                if (searchCol != "Action" && searchCol != "Status" && searchCol != "CollectionID_PackID")
-                {
-                    keyList.Add(searchCol);
-                }
-            }
+            // The searched column of each section above, in the same order.
+            keyList.AddRange(new string[] { "AppName", "AppDesc", "AppVendor", "InstAt", "Status_int", "Remarks", "packVersion", "Published_At" });
             search.SectionsList = sectionsList;
             search.KeyList = keyList;
             search.DefaultIndex = 0;
@@ -2136,8 +2130,8 @@ namespace selfserviceportal
                     Remarks = row["Remarks"].ToString(),
                     Approval_req = row["Approval_req"].ToString(),
                     PackID_ConfigType = row["PackID_ConfigType"].ToString(),
-                    CollID = Convert.ToInt32(row["CollID"].ToString()),
-                    PackID = Convert.ToInt32(row["PackID"].ToString()),
+                    CollID = Convert.ToInt64(row["CollID"].ToString()),
+                    PackID = Convert.ToInt64(row["PackID"].ToString()),
                     PackType = Convert.ToInt32(row["PackType"].ToString()),
                     PackVersion = row["packVersion"].ToString(),
                     ButtonCode = Convert.ToInt32(row["ButtonCode"].ToString()),
@@ -2490,13 +2484,9 @@ namespace selfserviceportal
                         // Buttons are rebuilt for all rows first, then the finished row is reset,
                         // so the finished row's final state is the one shown.
                         ResetProgress(lastactivecolld);
-                        if (search.Text != null)
-                        {
-                            var search_temp = search.Text;
-                            // Setting the text to empty and back raises the search again, so an
-                            // active search or filter is reapplied to the reloaded data.
-                            search.Text = ""; search.Text = search_temp; //To make it refresh on load window when operation is done
-                        }
+                        // The search, and with it the chosen filters, is run again on the
+                        // reloaded data (also when the search text is empty).
+                        search.RaiseSearchEvent();
 
                     }));
                 }
@@ -2557,11 +2547,7 @@ namespace selfserviceportal
                     SortDataGrid(softwarecatalogGrid);
                     UpdateLastCatalogAccessTime();
                     update_button.Visibility = Visibility.Visible;
-                    if (search.Text != null)
-                    {
-                        var search_temp = search.Text;
-                        search.Text = ""; search.Text = search_temp; //To make it refresh on load window when operation is done
-                    }
+                    search.RaiseSearchEvent();
                 }));
                 try
                 {
@@ -3485,7 +3471,7 @@ namespace selfserviceportal
             ListSortDirection direction = (column.SortDirection != ListSortDirection.Ascending) ?
                 ListSortDirection.Ascending : ListSortDirection.Descending;
             column.SortDirection = direction;
-            SortDataGrid(softwarecatalogGrid, e.Column.DisplayIndex, direction);
+            SortDataGrid(softwarecatalogGrid, softwarecatalogGrid.Columns.IndexOf(e.Column), direction);
             // Sorting rebuilds the row containers, so the buttons are reapplied afterwards.
             updateGridButtons();
         }
