@@ -139,6 +139,16 @@ namespace FileShadow
         /// </summary>
         internal static void ShadowFile(FileData data, string sourcePath, FileType fileType)
         {
+            // One file at a time: the watcher reports a file's creation and changes on several
+            // threads, and two copies to the same shadow file would collide.
+            lock (data)
+            {
+                CopyFile(data, sourcePath, fileType);
+            }
+        }
+
+        private static void CopyFile(FileData data, string sourcePath, FileType fileType)
+        {
             File_Info fileInfo = new File_Info(sourcePath, fileType);
             fileInfo.UpdateFileLength();
             PolicySettings settings = GlobalData.DevicePolicy;
@@ -185,24 +195,21 @@ namespace FileShadow
                 }
             }
 
-            lock (data)
+            if (fileInfo.LocalShadowStatus == FileStatus.Rejected)
             {
-                if (fileInfo.LocalShadowStatus == FileStatus.Rejected)
-                {
-                    data.RejectedFiles[sourcePath] = fileInfo;
-                }
-                else if (fileInfo.LocalShadowStatus == FileStatus.Error || fileInfo.RemoteShadowStatus == FileStatus.Error)
-                {
-                    data.FailedFiles[sourcePath] = fileInfo;
-                }
-                else if (fileInfo.RemoteShadowStatus == FileStatus.Success)
-                {
-                    data.RemoteSuccessFiles[sourcePath] = fileInfo;
-                }
-                else
-                {
-                    data.LocalSuccessFiles[sourcePath] = fileInfo;
-                }
+                data.RejectedFiles[sourcePath] = fileInfo;
+            }
+            else if (fileInfo.LocalShadowStatus == FileStatus.Error || fileInfo.RemoteShadowStatus == FileStatus.Error)
+            {
+                data.FailedFiles[sourcePath] = fileInfo;
+            }
+            else if (fileInfo.RemoteShadowStatus == FileStatus.Success)
+            {
+                data.RemoteSuccessFiles[sourcePath] = fileInfo;
+            }
+            else
+            {
+                data.LocalSuccessFiles[sourcePath] = fileInfo;
             }
             LoggerUtil.InfoLog("ShadowFile : " + sourcePath + " : local " + fileInfo.LocalShadowStatus + " : remote " + fileInfo.RemoteShadowStatus);
         }
