@@ -8,5 +8,6 @@ namespace DLPOutlookAddIn
         Inbox = 0,
         Sent,
         Unknown,
+        Receive = Inbox,
     }
 }

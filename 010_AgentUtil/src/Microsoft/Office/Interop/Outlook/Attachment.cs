@@ -32,5 +32,7 @@ namespace Microsoft.Office.Interop.Outlook
         PropertyAccessor PropertyAccessor { [MethodImpl(MethodImplOptions.InternalCall), DispId(64253)] [return: MarshalAs(UnmanagedType.Interface)] get; }
         [DispId(64489)]
         int Size { [MethodImpl(MethodImplOptions.InternalCall), DispId(64489)] get; }
+        [DispId(14085)]
+        OlAttachmentType Type { [MethodImpl(MethodImplOptions.InternalCall), DispId(14085)] get; }
     }
 }
