@@ -11,14 +11,8 @@ namespace AgentClientApps.Tests.DLPOutlookAddInTests
 {
     public class AddInTests
     {
-        internal const string PolicyJson = @"{ ""policyVersion"": ""42"", ""contentPolicyVersion"": ""7"",
-            ""dlpLeakPreventRules"": { ""nativeEmail"": 1 }, ""dlpBoundary"": { ""emailDomains"": [ { ""emailDomainName"": ""corp.example"" } ] },
-            ""policySettings"": { ""overRideIfFalsePositive"": false, ""autoClassifyBoundaryData"": true },
-            ""dlpGlobalSettings"": { ""justificationInfo"": [], ""labelInfo"": [ { ""LabelName"": ""Public"", ""LabelID"": 1 }, { ""LabelName"": ""Sensitive"", ""LabelID"": 3 } ] },
-            ""Consentsetting"": { ""emailAuditConsent"": 1 } }";
-
         /// <summary>The add-in started by a stand-in Outlook on the policy above; the user's account is me@corp.example.</summary>
-        internal static MemApplication StartAddIn(TempFolder folder, string policyJson = PolicyJson, string version = "16.0.5000.1000")
+        internal static MemApplication StartAddIn(TempFolder folder, string policyJson = ExamplePolicy.Json, string version = "16.0.5000.1000")
         {
             MemApplication outlook = new MemApplication { Version = version };
             outlook.Namespace.AccountList.Add(new MemAccount { SmtpAddress = "me@corp.example" });

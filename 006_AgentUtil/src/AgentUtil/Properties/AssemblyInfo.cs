@@ -8,3 +8,4 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("FileShadow")]
 [assembly: InternalsVisibleTo("BitlockerMgmt")]
 [assembly: InternalsVisibleTo("AgentClientApps.Tests")]
+[assembly: InternalsVisibleTo("OutlookHost")]
