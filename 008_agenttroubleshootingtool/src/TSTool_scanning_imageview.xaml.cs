@@ -979,6 +979,8 @@ namespace agent_troubleshooting_tool
         /// </summary>
         private void http_distWorker_DoWork(Object Sender, DoWorkEventArgs e)
         {
+            // One check at a time waits for the agent service's answer.
+            lock (ScanSteps.ServiceAnswerLock)
             try
             {
                 http_distbw.WorkerSupportsCancellation = true;

@@ -228,8 +228,7 @@ namespace agent_troubleshooting_tool
                     if (!adWorker.CancellationPending)
                     {
                         Thread.Sleep(2000);
-                        // Result is written only by adbw_RunCompleted. Any other outcome, such as
-                        // "Disabled", leaves it null, so neither branch here matches it.
+                        // Result is written only by adbw_RunCompleted.
                         if (Result == "Success")
                         {
                             e.Result = "Success";
@@ -238,6 +237,11 @@ namespace agent_troubleshooting_tool
                         else if (Result == "Failure")
                         {
                             e.Result = "Failure";
+                            break;
+                        }
+                        else if (Result == "Disabled")
+                        {
+                            e.Result = "Disabled";
                             break;
                         }
                     }
@@ -400,7 +404,7 @@ namespace agent_troubleshooting_tool
 
         /// <summary>
         /// This handler is the only writer of Result, which is the signal the polling loop in
-        /// adWorker_DoWork waits for. Only "Success" and "Failure" are passed on.
+        /// adWorker_DoWork waits for.
         /// </summary>
         private void adbw_RunCompleted(object Sender, RunWorkerCompletedEventArgs e)
         {
@@ -414,6 +418,10 @@ namespace agent_troubleshooting_tool
                 else if (e.Result.ToString() == "Failure")
                 {
                     Result = "Failure";
+                }
+                else if (e.Result.ToString() == "Disabled")
+                {
+                    Result = "Disabled";
                 }
             }
         }

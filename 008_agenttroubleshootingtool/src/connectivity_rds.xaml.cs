@@ -1,3 +1,4 @@
+using System.Windows.Controls.Primitives;
 using System;
 using System.Collections;
 using System.Collections.Generic;

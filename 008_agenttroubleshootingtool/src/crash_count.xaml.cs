@@ -52,7 +52,7 @@ namespace agent_troubleshooting_tool
         /// dcondemandlockretry needs at least 5. For example, 4 on PatchScanRetryCount sets the
         /// flag, while 4 on dcondemandlockretry does not.
         /// </summary>
-        public void if_crash()
+        public static void if_crash()
         {
             global_data.if_crash = false;
             foreach (DataRow dr in global_data.crash_info.Rows)

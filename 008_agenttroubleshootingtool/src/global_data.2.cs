@@ -16,7 +16,6 @@ using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;
 using System.Runtime.CompilerServices;
 using System.Diagnostics;
-using agent_troubleshooting_tool.agent_REST;
 
 namespace agent_troubleshooting_tool
 {

@@ -909,7 +909,7 @@ namespace agent_troubleshooting_tool
         /// <summary>
         /// Untyped and null until assigned, so readers must cast it and check for null.
         /// </summary>
-        public static object swcomplist = null;
+        public static dynamic swcomplist = null;
 
     }
 }

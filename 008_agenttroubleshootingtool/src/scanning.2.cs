@@ -75,7 +75,7 @@ namespace agent_troubleshooting_tool
         /// for the whole check and reverts at the end. The revert sits after the try/catch because
         /// the catch handles every exception, so both paths reach it.
         /// </summary>
-        private void adbw_DoWork(object Sender, System.ComponentModel.DoWorkEventArgs e)
+        internal void adbw_DoWork(object Sender, System.ComponentModel.DoWorkEventArgs e)
         {
             if (global_data.isSystemProcess)
             {

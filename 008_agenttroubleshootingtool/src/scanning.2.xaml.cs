@@ -23,7 +23,7 @@ namespace agent_troubleshooting_tool
 {
     public partial class scanning : Window
     {
-        private void servicebw_DoWork(object Sender, DoWorkEventArgs e)
+        internal void servicebw_DoWork(object Sender, DoWorkEventArgs e)
 		{
 		  try {
 				if(!servicebw.CancellationPending) { 
@@ -570,7 +570,7 @@ namespace agent_troubleshooting_tool
 
 
                //Event when View Image button is pressed
-                private void image_view_Click(object sender, RoutedEventArgs e)
+                internal void image_view_Click(object sender, RoutedEventArgs e)
                 {
                     image_view.Visibility = Visibility.Visible;
 		     Frame main_frame=null;
@@ -607,7 +607,7 @@ namespace agent_troubleshooting_tool
                 }
 
                  //Event when Home button is pressed
-                private void home_Click(object sender, RoutedEventArgs e)
+                internal void home_Click(object sender, RoutedEventArgs e)
                 {
                     Frame main_frame=null;
 

@@ -561,7 +561,7 @@ namespace agent_troubleshooting_tool
         /// Records three rows in wmi_info, "WMI Service", "Connectivity" and "Sample Info", taken
         /// either from saved JSON or from the live system.
         /// </summary>
-        private void wmibw_DoWork(object Sender, DoWorkEventArgs e)
+        internal void wmibw_DoWork(object Sender, DoWorkEventArgs e)
         {
             try
             {

@@ -674,12 +674,16 @@ namespace agent_troubleshooting_tool
         /// </summary>
         private void http_distWorker_DoWork(object Sender, System.ComponentModel.DoWorkEventArgs e)
         {
+            // One check at a time waits for the agent service's answer.
+            lock (ScanSteps.ServiceAnswerLock)
             try
             {
                 // This must be set before CancelAsync is called, or CancelAsync throws
                 // InvalidOperationException. RunWorkerAsync also throws if http_distbw is still
                 // busy; that exception ends up in the catch below and is only logged.
                 http_distbw.WorkerSupportsCancellation = true;
+                http_distbw.DoWork += http_distbw_DoWork;
+                http_distbw.RunWorkerCompleted += http_distbw_RunCompleted;
                 http_distbw.RunWorkerAsync();
                 while (true)
                 {

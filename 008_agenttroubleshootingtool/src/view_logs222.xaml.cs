@@ -132,6 +132,8 @@ namespace agent_troubleshooting_tool
             openButton.ToolTip = agent_troubleshooting_tool.global_data.viewlog_lbl_open_tooltip;
             closeButton.ToolTip = agent_troubleshooting_tool.global_data.viewlog_lbl_close_tooltip;
             reloadButton.ToolTip = agent_troubleshooting_tool.global_data.viewlog_lbl_reload_tooltip;
+            // The folder changes queued while the window was minimized are offered once it is back.
+            StateChanged += (sender, e) => window_stateChanged();
         }
 
         /// <summary>
