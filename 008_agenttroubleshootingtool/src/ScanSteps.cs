@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.IO;
 using System.Management;
 using System.Net.Sockets;
 using System.Threading;
@@ -12,8 +11,8 @@ namespace agent_troubleshooting_tool
 {
     /// <summary>
     /// The work of the scan steps that both scan views run and that no page holds in a form they
-    /// can call. Each returns "Success", "Failure" or "Warning", or null when it was cancelled,
-    /// and fills the shared result tables.
+    /// can call (the agent and crash steps run their pages' own work). Each returns "Success" or
+    /// "Failure", or null when it was cancelled, and fills the shared result tables.
     /// </summary>
     static class ScanSteps
     {
@@ -62,48 +61,6 @@ namespace agent_troubleshooting_tool
                 default: icon = 0; break;
             }
             global_data.treeview_icons[key] = icon;
-        }
-
-        /// <summary>
-        /// The machine (the agent's record of it and its time settings) and the agent's own values.
-        /// </summary>
-        public static string Agent(BackgroundWorker worker)
-        {
-            if (worker.CancellationPending)
-            {
-                return null;
-            }
-            try
-            {
-                Registry_Oper registry = new Registry_Oper();
-                foreach (DictionaryEntry entry in registry.Enumerate_Key(AgentKey + @"\SystemDetails"))
-                {
-                    global_data.sys_info.SyncAdd(entry.Key.ToString(), entry.Value.ToString());
-                }
-                TimeZone localZone = TimeZone.CurrentTimeZone;
-                DateTime now = DateTime.Now;
-                global_data.sys_info.SyncAdd("StandardTime", localZone.StandardName);
-                global_data.sys_info.SyncAdd("DayLightSavingTime", localZone.DaylightName);
-                global_data.sys_info.SyncAdd("CurrentTime", now.ToString());
-                global_data.sys_info.SyncAdd("IsDayLightSaving", localZone.IsDaylightSavingTime(now).ToString());
-                global_data.sys_info.SyncAdd("UTCTime", localZone.ToUniversalTime(now).ToString());
-                global_data.sys_info.SyncAdd("UTCOffset", localZone.GetUtcOffset(now).ToString());
-                bool noBattery = System.Windows.Forms.SystemInformation.PowerStatus.BatteryChargeStatus == System.Windows.Forms.BatteryChargeStatus.NoSystemBattery;
-                global_data.sys_info.SyncAdd("MachineType", noBattery ? "Desktop" : "Laptop");
-
-                global_data.agent_info.SyncAdd("Approval Status", global_data.GetApprovalStatus());
-                foreach (DictionaryEntry entry in registry.Enumerate_Key(AgentKey, "DCAgent"))
-                {
-                    global_data.agent_info.SyncAdd(entry.Key.ToString(), entry.Value.ToString());
-                }
-                return "Success";
-            }
-            catch (Exception ex)
-            {
-                global_data.errors["agent"] = global_data.siv_errmsg_agent;
-                Logger.USERMSG("ScanSteps.Agent -> exception occured : {0} ", ex.Message);
-                return "Failure";
-            }
         }
 
         /// <summary>
@@ -181,47 +138,6 @@ namespace agent_troubleshooting_tool
             {
                 global_data.image_info.SyncAdd("WMI Connectivity", ex.Message);
                 global_data.errors["os"] = ex.Message;
-                return "Failure";
-            }
-        }
-
-        /// <summary>
-        /// The agent's retry and lock counters; a Warning when they show that its jobs crash.
-        /// </summary>
-        public static string Crash(BackgroundWorker worker)
-        {
-            if (worker.CancellationPending)
-            {
-                return null;
-            }
-            try
-            {
-                Registry_Oper registry = new Registry_Oper();
-                foreach (DictionaryEntry entry in registry.Enumerate_Key(AgentKey + @"\DCLockState"))
-                {
-                    if (!entry.Key.ToString().Contains("S-"))
-                    {
-                        global_data.crash_info.SyncAdd(entry.Key.ToString(), entry.Value.ToString());
-                    }
-                }
-                foreach (DictionaryEntry entry in registry.Enumerate_Key(AgentKey))
-                {
-                    if (entry.Key.ToString().Contains("RetryCount") && entry.Key.ToString() != "mdmLogonRetryCount")
-                    {
-                        global_data.crash_info.SyncAdd(entry.Key.ToString(), entry.Value.ToString());
-                    }
-                }
-                crash_count.if_crash();
-                if (global_data.if_crash)
-                {
-                    global_data.warnings["crash"] = global_data.siv_warnmsg_crash;
-                    return "Warning";
-                }
-                return "Success";
-            }
-            catch (Exception ex)
-            {
-                global_data.errors["crash"] = ex.Message;
                 return "Failure";
             }
         }

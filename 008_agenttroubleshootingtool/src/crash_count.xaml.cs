@@ -426,12 +426,12 @@ namespace agent_troubleshooting_tool
         /// Reads the counters into global_data.crash_info and then sets if_crash. Any exception
         /// turns into "Failure" and is logged.
         /// </summary>
-        private void agentbw_DoWork(object Sender, DoWorkEventArgs e)
+        internal static void agentbw_DoWork(object Sender, DoWorkEventArgs e)
         {
             Logger.DEBUGMSG("@@@@ Inside crash_count:agentbw_DoWork @@@@ ");
             try
             {
-                if (!agentbw.CancellationPending)
+                if (!((BackgroundWorker)Sender).CancellationPending)
                 {
                     Registry_Oper my_reg = new Registry_Oper();
                     string key = "ZenvaTix\\DesktopCentral\\DCAgent\\DCLockState";

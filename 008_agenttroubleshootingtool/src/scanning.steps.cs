@@ -111,8 +111,11 @@ namespace agent_troubleshooting_tool
         // These four serve the image view's steps too: each works for the worker that runs it.
         internal void agentWorker_DoWork(object Sender, DoWorkEventArgs e)
         {
-            e.Result = ScanSteps.Agent((BackgroundWorker)Sender);
-            e.Cancel = e.Result == null;
+            system_info.agentbw_DoWork(Sender, e);
+            if ("Failure".Equals(e.Result))
+            {
+                global_data.errors["agent"] = global_data.siv_errmsg_agent;
+            }
         }
 
         internal void MyWorker_DoWork(object Sender, DoWorkEventArgs e)
@@ -127,10 +130,17 @@ namespace agent_troubleshooting_tool
             e.Cancel = e.Result == null;
         }
 
+        /// <summary>
+        /// The crash page's work; a Warning when the counters show that the agent's jobs crash.
+        /// </summary>
         internal void crashWorker_DoWork(object Sender, DoWorkEventArgs e)
         {
-            e.Result = ScanSteps.Crash((BackgroundWorker)Sender);
-            e.Cancel = e.Result == null;
+            crash_count.agentbw_DoWork(Sender, e);
+            if ("Success".Equals(e.Result) && global_data.if_crash)
+            {
+                global_data.warnings["crash"] = global_data.siv_warnmsg_crash;
+                e.Result = "Warning";
+            }
         }
 
         private void http_dcWorker_DoWork(object Sender, DoWorkEventArgs e)

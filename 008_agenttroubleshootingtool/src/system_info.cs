@@ -311,7 +311,7 @@ namespace agent_troubleshooting_tool
         /// Fills the system table from the registry and computed values, then fills the agent
         /// table. e.Result is set to "Success" only after both tables are filled.
         /// </summary>
-        private void agentbw_DoWork(object Sender, DoWorkEventArgs e)
+        internal static void agentbw_DoWork(object Sender, DoWorkEventArgs e)
         {
             Logger.DEBUGMSG("@@@@ Inside system_info:agentbw_DoWork @@@@ ");
             try
@@ -319,7 +319,7 @@ namespace agent_troubleshooting_tool
                 // This wait is followed by the only cancellation check. After that, the scan runs
                 // to completion.
                 System.Threading.Thread.Sleep(2000);
-                if (!(agentbw.CancellationPending))
+                if (!(((BackgroundWorker)Sender).CancellationPending))
                 {
                     Registry_Oper RegOpr = new Registry_Oper();
                     
