@@ -126,6 +126,7 @@ namespace agent_troubleshooting_tool
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             global_data.KillRunningTSTUtilProcess();
+            Application.Current.Shutdown();
         }
     }
 }

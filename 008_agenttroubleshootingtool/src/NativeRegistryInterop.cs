@@ -17,7 +17,7 @@ namespace agent_troubleshooting_tool
         /// In the 32-bit view SOFTWARE\WOW6432Node\X and SOFTWARE\X are the same key; callers
         /// spell it both ways, so the 32-bit spelling is reduced to the plain one.
         /// </summary>
-        private static RegistryKey OpenKey(IntPtr hive, string key, uint sam, bool writable)
+        private static RegistryKey OpenKey(IntPtr hive, string key, uint sam, bool writable, bool create = false)
         {
             RegistryView view = (sam & KEY_WOW64_32KEY) != 0 ? RegistryView.Registry32 : RegistryView.Default;
             if (view == RegistryView.Registry32 && key.StartsWith(@"SOFTWARE\WOW6432Node\", StringComparison.OrdinalIgnoreCase))
@@ -25,7 +25,7 @@ namespace agent_troubleshooting_tool
                 key = @"SOFTWARE\" + key.Substring(@"SOFTWARE\WOW6432Node\".Length);
             }
             RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, view);
-            return writable ? baseKey.CreateSubKey(key) : baseKey.OpenSubKey(key);
+            return create ? baseKey.CreateSubKey(key) : baseKey.OpenSubKey(key, writable);
         }
 
         public static string ReadValueAsString(IntPtr hive, string key, string name, uint sam)
@@ -79,7 +79,7 @@ namespace agent_troubleshooting_tool
         {
             try
             {
-                using (RegistryKey registryKey = OpenKey(hive, key, sam, true))
+                using (RegistryKey registryKey = OpenKey(hive, key, sam, true, true))
                 {
                     registryKey.SetValue(name, unchecked((int)value), RegistryValueKind.DWord);
                 }
@@ -103,7 +103,7 @@ namespace agent_troubleshooting_tool
         {
             using (RegistryKey registryKey = OpenKey(hive, key, sam, true))
             {
-                registryKey.DeleteValue(name, false);
+                registryKey?.DeleteValue(name, false);
             }
         }
     }

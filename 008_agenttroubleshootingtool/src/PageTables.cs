@@ -11,8 +11,8 @@ namespace agent_troubleshooting_tool
     /// </summary>
     static class PageTables
     {
-        /// <param name="columns">pairs of table column and header</param>
-        public static void ShowTable(DataGrid grid, TextBlock emptyText, DataTable table, string emptyMessage, params string[] columns)
+        /// <param name="columns">pairs of table column and header; the first column is the table's key</param>
+        public static void ShowTable(DataGrid grid, TextBlock emptyText, scanDataTable table, string emptyMessage, params string[] columns)
         {
             grid.IsReadOnly = true;
             grid.AutoGenerateColumns = false;
@@ -20,6 +20,7 @@ namespace agent_troubleshooting_tool
             {
                 grid.Columns.Add(new DataGridTextColumn { Header = columns[i + 1], Binding = new Binding("[" + columns[i] + "]") });
             }
+            global_data.RemoveDuplicateRows(table, columns[0]);
             lock (table)
             {
                 grid.ItemsSource = table.Copy().DefaultView;

@@ -981,58 +981,60 @@ namespace agent_troubleshooting_tool
         {
             // One check at a time waits for the agent service's answer.
             lock (ScanSteps.ServiceAnswerLock)
-            try
             {
-                http_distbw.WorkerSupportsCancellation = true;
-                http_distbw.DoWork += new DoWorkEventHandler(http_distbw_DoWork);
-                http_distbw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(http_distbw_RunCompleted);
-                http_distbw.RunWorkerAsync();
-                while (true)
+                try
                 {
-                    if (!http_distWorker.CancellationPending)
+                    http_distbw.WorkerSupportsCancellation = true;
+                    http_distbw.DoWork += new DoWorkEventHandler(http_distbw_DoWork);
+                    http_distbw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(http_distbw_RunCompleted);
+                    http_distbw.RunWorkerAsync();
+                    while (true)
                     {
-                        if (Result == "Success")
+                        if (!http_distWorker.CancellationPending)
                         {
-                            if (global_data.DSAuthParamBannerErrorLevel != 0)
+                            if (Result == "Success")
                             {
-                                //resetting error-level because connection between ds-tool is established.
-                                global_data.DSAuthParamBannerErrorLevel = 4;
-                                Logger.USERMSG("Removing-banner since connection between DS-Tool is established.");
+                                if (global_data.DSAuthParamBannerErrorLevel != 0)
+                                {
+                                    //resetting error-level because connection between ds-tool is established.
+                                    global_data.DSAuthParamBannerErrorLevel = 4;
+                                    Logger.USERMSG("Removing-banner since connection between DS-Tool is established.");
+                                }
+                                e.Result = "Success";
+                                Result = null;
+                                break;
                             }
-                            e.Result = "Success";
-                            Result = null;
-                            break;
-                        }
-                        else if (Result == "Failure")
-                        {
-                            e.Result = "Failure";
-                            Result = null;
-                            break;
-                        }
-                        else if (Result == "Disabled")
-                        {
-                            e.Result = "Disabled";
-                            Result = null;
-                            break;
+                            else if (Result == "Failure")
+                            {
+                                e.Result = "Failure";
+                                Result = null;
+                                break;
+                            }
+                            else if (Result == "Disabled")
+                            {
+                                e.Result = "Disabled";
+                                Result = null;
+                                break;
+                            }
+                            else
+                            {
+                                Thread.Sleep(500);
+                            }
                         }
                         else
                         {
-                            Thread.Sleep(500);
+                            // e.Cancel marks the run as cancelled, so RunCompleted takes its cancelled
+                            // branch without reading e.Result.
+                            e.Cancel = true;
+                            http_distbw.CancelAsync();
+                            break;
                         }
                     }
-                    else
-                    {
-                        // e.Cancel marks the run as cancelled, so RunCompleted takes its cancelled
-                        // branch without reading e.Result.
-                        e.Cancel = true;
-                        http_distbw.CancelAsync();
-                        break;
-                    }
                 }
-            }
-            catch (Exception ex)
-            {
-                Logger.USERMSG(ex.Message);
+                catch (Exception ex)
+                {
+                    Logger.USERMSG(ex.Message);
+                }
             }
         }
         /// <summary>

@@ -676,54 +676,56 @@ namespace agent_troubleshooting_tool
         {
             // One check at a time waits for the agent service's answer.
             lock (ScanSteps.ServiceAnswerLock)
-            try
             {
-                // This must be set before CancelAsync is called, or CancelAsync throws
-                // InvalidOperationException. RunWorkerAsync also throws if http_distbw is still
-                // busy; that exception ends up in the catch below and is only logged.
-                http_distbw.WorkerSupportsCancellation = true;
-                http_distbw.DoWork += http_distbw_DoWork;
-                http_distbw.RunWorkerCompleted += http_distbw_RunCompleted;
-                http_distbw.RunWorkerAsync();
-                while (true)
+                try
                 {
-                    if (!http_distWorker.CancellationPending)
+                    // This must be set before CancelAsync is called, or CancelAsync throws
+                    // InvalidOperationException. RunWorkerAsync also throws if http_distbw is still
+                    // busy; that exception ends up in the catch below and is only logged.
+                    http_distbw.WorkerSupportsCancellation = true;
+                    http_distbw.DoWork += http_distbw_DoWork;
+                    http_distbw.RunWorkerCompleted += http_distbw_RunCompleted;
+                    http_distbw.RunWorkerAsync();
+                    while (true)
                     {
-                        if (Result == "Success")
+                        if (!http_distWorker.CancellationPending)
                         {
-                            e.Result = "Success";
-                            Result = null;
+                            if (Result == "Success")
+                            {
+                                e.Result = "Success";
+                                Result = null;
+                                break;
+                            }
+                            else if (Result == "Failure")
+                            {
+                                e.Result = "Failure";
+                                Result = null;
+                                break;
+                            }
+                            else if (Result == "Disabled")
+                            {
+                                e.Result = "Disabled";
+                                Result = null;
+                                break;
+                            }                       
+                        }
+                        else
+                        {
+                            // Marking this worker as cancelled makes its completion handler skip the
+                            // result and take the cancelled path.
+                            e.Cancel = true;
+                            http_distbw.CancelAsync();
                             break;
                         }
-                        else if (Result == "Failure")
-                        {
-                            e.Result = "Failure";
-                            Result = null;
-                            break;
-                        }
-                        else if (Result == "Disabled")
-                        {
-                            e.Result = "Disabled";
-                            Result = null;
-                            break;
-                        }                       
+                        // The 500 ms sleep means a result or a cancel is noticed up to half a second
+                        // late.
+                        System.Threading.Thread.Sleep(500);
                     }
-                    else
-                    {
-                        // Marking this worker as cancelled makes its completion handler skip the
-                        // result and take the cancelled path.
-                        e.Cancel = true;
-                        http_distbw.CancelAsync();
-                        break;
-                    }
-                    // The 500 ms sleep means a result or a cancel is noticed up to half a second
-                    // late.
-                    System.Threading.Thread.Sleep(500);
                 }
-            }
-            catch (System.Exception ex)
-            {
-                Logger.USERMSG(ex.Message);
+                catch (System.Exception ex)
+                {
+                    Logger.USERMSG(ex.Message);
+                }
             }
         }
 

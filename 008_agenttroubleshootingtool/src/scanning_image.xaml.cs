@@ -254,6 +254,7 @@ namespace agent_troubleshooting_tool
             try
             {
                 InitializeComponent();
+                readkb.RequestNavigate += Hyperlink_RequestNavigate;
 
                 // pmpordc selects which product's agent name is shown. Value 5 uses a fixed label,
                 // and any code not listed falls through to the last branch.

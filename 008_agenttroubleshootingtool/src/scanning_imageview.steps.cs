@@ -23,7 +23,6 @@ namespace agent_troubleshooting_tool
         /// </summary>
         public void WindowLoaded()
         {
-            readkb.RequestNavigate += Hyperlink_RequestNavigate;
             stop.Content = global_data.scanning_btn_stop;
             stop.ToolTip = global_data.scanning_btn_stop_tooltip;
             Rescan.Content = global_data.btn_rescanonly;
