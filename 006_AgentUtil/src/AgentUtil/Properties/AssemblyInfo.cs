@@ -9,3 +9,4 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("BitlockerMgmt")]
 [assembly: InternalsVisibleTo("AgentClientApps.Tests")]
 [assembly: InternalsVisibleTo("OutlookHost")]
+[assembly: InternalsVisibleTo("EncryptionDialogs")]
