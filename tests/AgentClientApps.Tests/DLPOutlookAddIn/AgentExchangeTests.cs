@@ -68,14 +68,20 @@ namespace AgentClientApps.Tests.DLPOutlookAddInTests
                 outlook.Explorer.SelectedItems.Add(work);
                 bool cancelDefault = false;
 
-                new Ribbon1().SaveAttachAsOverrideWrapper(new MemRibbonControl { Context = outlook.Explorer }, ref cancelDefault);
-                for (int i = 0; i < 50 && agent.SimplexMessages.Count == 0; i++)
+                string savedPath = System.IO.Path.Combine(folder.Path.TrimEnd('\\'), "budget.txt");
+                // Under Mono, NetMQ can drop a message whose socket closes before its connection is made: save again (the file removed first, else Save As asks to overwrite it).
+                for (int save = 0; save < 3 && agent.SimplexMessages.Count == 0; save++)
                 {
-                    System.Threading.Thread.Sleep(100);
+                    System.IO.File.Delete(savedPath);
+                    new Ribbon1().SaveAttachAsOverrideWrapper(new MemRibbonControl { Context = outlook.Explorer }, ref cancelDefault);
+                    for (int i = 0; i < 50 && agent.SimplexMessages.Count == 0; i++)
+                    {
+                        System.Threading.Thread.Sleep(100);
+                    }
                 }
 
                 Assert.True(cancelDefault);
-                Assert.Equal("Q1 budget", System.IO.File.ReadAllText(System.IO.Path.Combine(folder.Path.TrimEnd('\\'), "budget.txt")));
+                Assert.Equal("Q1 budget", System.IO.File.ReadAllText(savedPath));
                 JObject saveEvent = (JObject)JObject.Parse(agent.SimplexMessages.Single().Value)["Message"];
                 Assert.Equal(CommonStructuresNET.HeaderInfoCommand.HEADER_COMMAND_OUTLOOK_ATTACHMENTS_SAVE, agent.SimplexMessages.Single().Key);
                 Assert.Equal(new JArray("corp.example"), saveEvent["m_MailInfo"]["domainsMatched"]);
