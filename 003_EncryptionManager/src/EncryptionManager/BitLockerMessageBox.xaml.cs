@@ -102,9 +102,11 @@ namespace EncryptionManager
             LoggerUtil.DebugLog("@@@ End of BitLockerMessageBox.InitializeFileProperties @@@");
         }
 
+        private DispatcherTimer closeTimer;
+
         private void StartCloseTimer()
         {
-            var closeTimer = new DispatcherTimer { Interval = TimeSpan.FromMinutes(5) };
+            closeTimer = new DispatcherTimer { Interval = TimeSpan.FromMinutes(5) };
             closeTimer.Tick += new EventHandler(this.TimerTick);
             closeTimer.Start();
         }
@@ -127,6 +129,11 @@ namespace EncryptionManager
             // are cancelled.
             if (DialogResult == true) 
             {
+                if (closeTimer != null)
+                {
+                    closeTimer.Stop();
+                    closeTimer.Tick -= new EventHandler(this.TimerTick);
+                }
                 // The logger is shut down only on a real close, after the last log line.
                 LoggerUtil.uninitialize();
                 return;
