@@ -601,8 +601,10 @@ namespace EncryptionManager
                 // reads tooltip text through I18Handler.
                 InitializeFileProperties();
 
-                // Both fields start masked and empty. This resets the controls but not the static
+                // Both fields start masked and empty. This resets the controls and the static
                 // show flags.
+                isShowPasswordDisabled = true;
+                isShowConfirmPasswordDisabled = true;
                 SetPasswordBoxOrTextBox(true, "");
                 SetConfirmPasswordBoxOrTextBox(true, "");
             }
@@ -657,6 +659,11 @@ namespace EncryptionManager
             // The argument is in minutes, so 85 gives an interval of 1 hour 25 minutes.
             timer.Interval = TimeSpan.FromMinutes(closingTimeInMins);
             timer.Tick += TimerTick;
+            this.Closed += (s, args) =>
+            {
+                timer.Stop();
+                timer.Tick -= TimerTick;
+            };
             timer.Start();
         }
 
