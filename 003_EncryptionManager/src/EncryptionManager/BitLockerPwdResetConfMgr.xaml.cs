@@ -160,7 +160,7 @@ namespace EncryptionManager
         }
 
         /// <summary>
-        /// The timer is never stopped when a button closes the window; the thirty-minute timeout
+        /// The timer is stopped when the window closes; the thirty-minute timeout
         /// only applies while the dialog is still open.
         /// </summary>
         private void StartCloseTimer()
@@ -168,6 +168,7 @@ namespace EncryptionManager
             var timer = new DispatcherTimer();
             timer.Interval = TimeSpan.FromMinutes(30);
             timer.Tick += TimerTick;
+            this.Closed += (s, args) => { timer.Stop(); timer.Tick -= TimerTick; };
             timer.Start();
         }
 
