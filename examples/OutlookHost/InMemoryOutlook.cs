@@ -239,6 +239,7 @@ namespace OutlookHost
     public class MemAddressEntry : AddressEntry, ExchangeUser
     {
         public List<AddressEntry> MemberList = new List<AddressEntry>();
+        public string ID { get; } = Guid.NewGuid().ToString("N");
         public string Address { get; set; }
         public OlAddressEntryUserType AddressEntryUserType { get; set; }
         public AddressEntries Members { get { return new MemAddressEntries(MemberList); } }

@@ -119,6 +119,7 @@ namespace Microsoft.Office.Interop.Outlook
 
     public interface AddressEntry
     {
+        string ID { get; }
         string Address { get; }
         OlAddressEntryUserType AddressEntryUserType { get; }
         AddressEntries Members { get; }

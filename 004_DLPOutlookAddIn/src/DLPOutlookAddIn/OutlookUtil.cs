@@ -182,10 +182,15 @@ namespace DLPOutlookAddIn
         /// </summary>
         private static HashSet<string> ParseDistributionList(AddressEntry distListEntry)
         {
+            return ParseDistributionList(distListEntry, new HashSet<string>());
+        }
+
+        private static HashSet<string> ParseDistributionList(AddressEntry distListEntry, HashSet<string> visitedLists)
+        {
             // Addresses are collected into a set, so a member reached through two nested lists is
             // counted once.
             HashSet<string> AddressSet = new HashSet<string>();
-            if (distListEntry != null)
+            if (distListEntry != null && visitedLists.Add(distListEntry.ID ?? string.Empty))
             {
                 AddressEntries distMembers = distListEntry.Members;
                 if (distMembers != null)
@@ -209,9 +214,9 @@ namespace DLPOutlookAddIn
                         else if (addrType == OlAddressEntryUserType.olExchangeDistributionListAddressEntry ||
                             addrType == OlAddressEntryUserType.olOutlookDistributionListAddressEntry)
                         {
-                            // Nested lists are expanded by recursion with no visited set, so a
-                            // list that contains itself directly or indirectly never ends.
-                            HashSet<string> resultSet = ParseDistributionList(oneRecipient);
+                            // Nested lists are expanded by recursion with a visited set, so a
+                            // list that contains itself directly or indirectly is expanded once.
+                            HashSet<string> resultSet = ParseDistributionList(oneRecipient, visitedLists);
                             AddressSet.UnionWith(resultSet);
                         }
                         else if (!string.IsNullOrEmpty(oneRecipient.Address))
@@ -424,9 +429,9 @@ namespace DLPOutlookAddIn
                     int? hProperty = GetPropertyAccessorProperty(attachment.PropertyAccessor, RenderingPosition) as int?;
 
                     const int isHiddenAttachment = 8;
-                    // Masking with 8 leaves only 0 or 8, so comparing with 16 is never true and
-                    // HTML attachments are never treated as inline here.
-                    if (hProperty.HasValue && ((hProperty.Value & isHiddenAttachment) == 16))
+                    // Masking with 8 leaves only 0 or 8; an HTML attachment with the bit set is
+                    // treated as inline here.
+                    if (hProperty.HasValue && ((hProperty.Value & isHiddenAttachment) == isHiddenAttachment))
                     {
                         isInlineAttachment = true;
                     }

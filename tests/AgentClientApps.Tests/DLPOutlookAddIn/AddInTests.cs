@@ -84,6 +84,7 @@ namespace AgentClientApps.Tests.DLPOutlookAddInTests
             MemAddressEntry list = new MemAddressEntry { AddressEntryUserType = OlAddressEntryUserType.olExchangeDistributionListAddressEntry };
             list.MemberList.Add(new MemAddressEntry { PrimarySmtpAddress = "dan@corp.example" });
             list.MemberList.Add(innerList);
+            innerList.MemberList.Add(list);
 
             Assert.Equal("ann@corp.example", OutlookUtil.GetSMTPAddressOfRecipient(bySmtpProperty));
             Assert.Equal("bob@corp.example", OutlookUtil.GetSMTPAddressOfRecipient(exchangeUser));
