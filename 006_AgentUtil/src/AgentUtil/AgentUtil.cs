@@ -301,6 +301,7 @@ namespace AgentUtil
                         Console.WriteLine("DownloadString : WebException : HTTP Status Desc : " + httpWebResponse.StatusDescription);
                         httpStatus.httpStatusCode = httpWebResponse.StatusCode;
                         httpStatus.httpStatusDescription = httpWebResponse.StatusDescription;
+                        httpWebResponse.Close();
                     }
                     else
                     {
@@ -463,6 +464,7 @@ namespace AgentUtil
                         Console.WriteLine("UploadString : WebException : HTTP Status Desc : " + httpWebResponse.StatusDescription);
                         httpStatus.httpStatusCode = httpWebResponse.StatusCode;
                         httpStatus.httpStatusDescription = httpWebResponse.StatusDescription;
+                        httpWebResponse.Close();
                     }
                     else
                     {
