@@ -41,7 +41,7 @@ namespace AgentUtil
                     // The % wildcards on both sides make the text match anywhere in the key path.
                     // Single quotes get a backslash so they stay inside the quoted WQL literal.
                     // Entries without a value name are dropped only on this filtered path.
-                    qry = string.Format("{0} WHERE registryKey LIKE '%{1}%' AND valueName!='' AND valueName IS NOT NULL", qry, searchKey.Replace("'", "\\'"));
+                    qry = string.Format("{0} WHERE registryKey LIKE '%{1}%' AND valueName!='' AND valueName IS NOT NULL", qry, searchKey.Replace("\\", "\\\\").Replace("'", "\\'"));
                 }
 
                 LoggerUtil.DebugLog("GroupPolicyUtil.RegComPolFilterByKeyPattern : Derived Query : {0}", qry);
