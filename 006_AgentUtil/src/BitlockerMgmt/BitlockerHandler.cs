@@ -1580,8 +1580,9 @@ namespace BitlockerMgmt
         }
         public uint ChangePIN(ManagementObject managementObject, ref string VolumeKeyProtectorID, ref string NewPIN)
         {
-            // This wrapper starts from 0, unlike the others, so a null object returns 0.
-            uint ReturnValue = 0;
+            // This wrapper starts from 1, like the others, so a null object or a thrown call never
+            // reads as success (0).
+            uint ReturnValue = 1;
             try
             {
                 if (managementObject == null)
