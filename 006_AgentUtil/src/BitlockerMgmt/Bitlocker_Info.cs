@@ -177,11 +177,13 @@ namespace BitlockerMgmt
         }
    
     /// <summary>
-    /// Compares only kpId and usedTime and ignores isResetPromptShowed. When either side is null
-    /// the NullReferenceException is caught, so the result is false.
+    /// Compares only kpId and usedTime and ignores isResetPromptShowed. When exactly one side is
+    /// null the result is true; when both are null it is false.
     /// </summary>
     public static bool operator !=(RecoveryKeyBootUpInfo inFo1, RecoveryKeyBootUpInfo inFo2)
         {
+            if (ReferenceEquals(inFo1, inFo2)) return false;
+            if (ReferenceEquals(inFo1, null) || ReferenceEquals(inFo2, null)) return true;
             bool isDiff = false; ;
             try
             {
@@ -197,11 +199,12 @@ namespace BitlockerMgmt
             return isDiff;
         }
         /// <summary>
-        /// A null operand also returns false here, so a == null and a != null are both false. Test
-        /// for null with ReferenceEquals or a cast to object instead.
+        /// Two null operands are equal; a single null operand is not equal to a non-null one.
         /// </summary>
         public static bool operator ==(RecoveryKeyBootUpInfo inFo1, RecoveryKeyBootUpInfo inFo2)
         {
+            if (ReferenceEquals(inFo1, inFo2)) return true;
+            if (ReferenceEquals(inFo1, null) || ReferenceEquals(inFo2, null)) return false;
             bool isEqual = false;
             try
             {
