@@ -169,7 +169,7 @@ namespace BitlockerMgmt
                     {
                         jObject["is_ready"] = "Not Available";
                     }
-                    if (TpmDetails.ContainsKey("IsActivated_InitialValue"))
+                    if (TpmDetails.ContainsKey("IsActivated_InitialValue") && TpmDetails["IsActivated_InitialValue"] != null)
                     {
                         jObject["is_activated"] = TpmDetails["IsActivated_InitialValue"].ToString();
                     }
@@ -177,7 +177,7 @@ namespace BitlockerMgmt
                     {
                         jObject["is_activated"] = "Not Available";
                     }
-                    if (TpmDetails.ContainsKey("IsEnabled_InitialValue"))
+                    if (TpmDetails.ContainsKey("IsEnabled_InitialValue") && TpmDetails["IsEnabled_InitialValue"] != null)
                     {
                         jObject["is_enabled"] = TpmDetails["IsEnabled_InitialValue"].ToString();
                     }
@@ -185,7 +185,7 @@ namespace BitlockerMgmt
                     {
                         jObject["is_enabled"] = "Not Available";
                     }
-                    if (TpmDetails.ContainsKey("IsOwned_InitialValue"))
+                    if (TpmDetails.ContainsKey("IsOwned_InitialValue") && TpmDetails["IsOwned_InitialValue"] != null)
                     {
                         jObject["is_owned"] = TpmDetails["IsOwned_InitialValue"].ToString();
                     }
@@ -193,7 +193,7 @@ namespace BitlockerMgmt
                     {
                         jObject["is_owned"] = "Not Available";
                     }
-                    if (TpmDetails.ContainsKey("SpecVersion"))
+                    if (TpmDetails.ContainsKey("SpecVersion") && TpmDetails["SpecVersion"] != null)
                     {
                         jObject["spec_version"] = TpmDetails["SpecVersion"].ToString();
                     }
@@ -201,7 +201,7 @@ namespace BitlockerMgmt
                     {
                         jObject["spec_version"] = "Not Supported";
                     }
-                    if (TpmDetails.ContainsKey("ManufacturerVersion"))
+                    if (TpmDetails.ContainsKey("ManufacturerVersion") && TpmDetails["ManufacturerVersion"] != null)
                     {
                         jObject["manufacturer_version"] = TpmDetails["ManufacturerVersion"].ToString();
                     }
@@ -209,7 +209,7 @@ namespace BitlockerMgmt
                     {
                         jObject["manufacturer_version"] = "Not Supported";
                     }
-                    if (TpmDetails.ContainsKey("ManufacturerVersionInfo"))
+                    if (TpmDetails.ContainsKey("ManufacturerVersionInfo") && TpmDetails["ManufacturerVersionInfo"] != null)
                     {
                         jObject["manufacturer_version_info"] = TpmDetails["ManufacturerVersionInfo"].ToString();
                     }
@@ -217,7 +217,7 @@ namespace BitlockerMgmt
                     {
                         jObject["manufacturer_version_info"] = "Not Supported";
                     }
-                    if (TpmDetails.ContainsKey("PhysicalPresenceVersionInfo"))
+                    if (TpmDetails.ContainsKey("PhysicalPresenceVersionInfo") && TpmDetails["PhysicalPresenceVersionInfo"] != null)
                     {
                         jObject["physical_presence_version_info"] = TpmDetails["PhysicalPresenceVersionInfo"].ToString();
                     }
@@ -225,7 +225,7 @@ namespace BitlockerMgmt
                     {
                         jObject["physical_presence_version_info"] = "Not Supported";
                     }
-                    if(TpmDetails.ContainsKey("ManufacturerId"))
+                    if(TpmDetails.ContainsKey("ManufacturerId") && TpmDetails["ManufacturerId"] != null)
                     {
                         jObject["manufacturer_id"] = TpmDetails["ManufacturerId"].ToString();
                         // A failed decode only downgrades manufacturer_id_txt and keeps the fields
@@ -233,7 +233,7 @@ namespace BitlockerMgmt
                         // whole object.
                         try
                         {
-                            if (TpmDetails.ContainsKey("ManufacturerIdTxt"))
+                            if (TpmDetails.ContainsKey("ManufacturerIdTxt") && TpmDetails["ManufacturerIdTxt"] != null)
                             {
                                 jObject["manufacturer_id_txt"] = TpmDetails["ManufacturerIdTxt"].ToString();
                             }
