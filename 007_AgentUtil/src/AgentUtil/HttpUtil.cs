@@ -107,7 +107,7 @@ namespace AgentUtil
         public HttpStatus DownloadString(ServerParams serverParams, bool isProxyEnabled, ProxyParams proxyParams, string urlToObtain, ref string dataToGet, string userAgent, AuthParams authParams)
         {
             // retStatus starts as OK with an empty response; if a non-web exception is thrown
-            // later, it is returned as OK.
+            // later, it is returned as BadRequest.
             HttpStatus retStatus = new HttpStatus();
             string requestUrl = string.Empty;
 
@@ -205,6 +205,7 @@ namespace AgentUtil
                         Console.WriteLine("DownloadString : WebException : HTTP Status Desc : " + resp.StatusDescription);
                         retStatus.httpStatusCode = resp.StatusCode;
                         retStatus.httpStatusDescription = resp.StatusDescription;
+                        resp.Close();
                     }
                     else
                     {
@@ -227,9 +228,12 @@ namespace AgentUtil
             }
             catch (Exception e)
             {
-                // Unlike UploadString, this path leaves the status as OK, so callers see success
-                // with an empty response.
+                // As in UploadString, any non-web failure is reported as BadRequest with an empty
+                // response.
                 Console.WriteLine("DownloadString : Exception caught : {0}\n{1}", e.Message, e.StackTrace);
+                retStatus.httpStatusCode = HttpStatusCode.BadRequest;
+                retStatus.httpStatusDescription = "BadRequest";
+                retStatus.responseFromServer = string.Empty;
             }
             return retStatus;
         }
@@ -354,6 +358,7 @@ namespace AgentUtil
                         Console.WriteLine("UploadString : WebException : HTTP Status Desc : " + resp.StatusDescription);
                         retStatus.httpStatusCode = resp.StatusCode;
                         retStatus.httpStatusDescription = resp.StatusDescription;
+                        resp.Close();
                     }
                     else
                     {
