@@ -447,10 +447,16 @@ namespace AgentUtil
                     // RegOpenCurrentUser resolves the branch from the calling thread's identity,
                     // so it must run between impersonation and RevertToSelf. Without RevertToSelf,
                     // later code on this thread would keep acting as that user.
-                    ProcessUtil.ImpersonateLoggedOnUser(dcProcessToken);
-                    // 983103 is KEY_ALL_ACCESS.
-                    ProcessUtil.RegOpenCurrentUser(983103, out phkResult);
-                    ProcessUtil.RevertToSelf();
+                    if (ProcessUtil.ImpersonateLoggedOnUser(dcProcessToken))
+                    {
+                        // 983103 is KEY_ALL_ACCESS.
+                        ProcessUtil.RegOpenCurrentUser(983103, out phkResult);
+                        ProcessUtil.RevertToSelf();
+                    }
+                    else
+                    {
+                        LoggerUtil.ErrorLog("GetRegistryHive : ImpersonateLoggedOnUser Error: " + Marshal.GetLastWin32Error());
+                    }
                 }
             }
             catch (Exception ex)
