@@ -89,6 +89,8 @@ namespace DeviceTempAccess {
                 process_request_in_progress = false;
             } catch (Exception ex) {
                 AgentUtil.LoggerUtil.ErrorLog("[Button_ApplyCode_Click] : Exception caught : {0}\n{1}", ex.Message, ex.StackTrace);
+                process_request_in_progress = false;
+                ShowAlert(System.Text.RegularExpressions.Regex.Unescape(AgentUtil.I18Handler.GetI18NValue("smp.device.temporaryaccess.invalid_file_alert")), true);
             }
         }
         
