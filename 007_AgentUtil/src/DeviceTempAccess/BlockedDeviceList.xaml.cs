@@ -236,8 +236,12 @@ namespace DeviceTempAccess
             LoggerUtil.DebugLog("@@@ Inside BlockedDeviceList.ListView_MouseDoubleClick @@@");
             try
             {
-                RequestTab.BasicDeviceInfo = listView.SelectedItem as BasicDeviceInfo;
-                RequestTab.isDeviceSelectedFromBlockedList = true;
+                BasicDeviceInfo selectedItem = listView.SelectedItem as BasicDeviceInfo;
+                if (selectedItem != null)
+                {
+                    RequestTab.BasicDeviceInfo = selectedItem;
+                    RequestTab.isDeviceSelectedFromBlockedList = true;
+                }
                 this.Close();
             }
             catch (Exception ex)
