@@ -76,7 +76,8 @@ namespace agent_troubleshooting_tool
                     }
                 }
 
-                values.Clear();
+                if (values != null)
+                    values.Clear();
 
                 string dcPortKey = null;
 
