@@ -505,7 +505,10 @@ namespace agent_troubleshooting_tool
 			{
 				// The 7-pixel gap sits between banner and content. For example, a 40-pixel banner
 				// gives 47, which moves textBlock4 to 127 and dataGrid1 to 207.
-				bannerHeight = AgentInitAlertBorder.RenderSize.Height + 7;
+				Application.Current.Dispatcher.Invoke(DispatcherPriority.Render, (Action)delegate ()
+				{
+					bannerHeight = AgentInitAlertBorder.RenderSize.Height + 7;
+				});
 				Logger.DEBUGMSG("DCUpdateBannerAlignment :  BannerHeight - " + bannerHeight);
 			}
 			Application.Current.Dispatcher.Invoke(DispatcherPriority.Render, (Action)delegate ()
