@@ -543,7 +543,7 @@ namespace agent_troubleshooting_tool
             {             
                 // Adds a 7 px gap below the banner. For example, a 30 px banner moves textBlock4
                 // from a top margin of 80 to 117 and the grid from 160 to 197.
-                bannerHeight = AgentInitAlertBorder.RenderSize.Height + 7;
+                bannerHeight = (double)Application.Current.Dispatcher.Invoke(DispatcherPriority.Render, new Func<double>(() => AgentInitAlertBorder.RenderSize.Height)) + 7;
                 Logger.DEBUGMSG("DCUpdateBannerAlignment :  BannerHeight - " + bannerHeight);
             }
             Application.Current.Dispatcher.Invoke(DispatcherPriority.Render, new Action(
