@@ -345,7 +345,7 @@ namespace agent_troubleshooting_tool
             // unchanged.
             if (!(e.Cancelled))
             {
-                if (e.Result.ToString() == "Success")
+                if (e.Result != null && e.Result.ToString() == "Success")
                 {
                     global_data.treeview_icons["rds"] = 1;
                 }
@@ -713,7 +713,7 @@ namespace agent_troubleshooting_tool
                 // RenderSize comes from the last layout pass, so it is 0 if the banner has not
                 // been drawn yet. The 7 adds a gap. For example, a 30 px banner moves the grid
                 // from a top margin of 80 to 117.
-                bannerHeight = RDSAgentInitAlertBorder.RenderSize.Height + 7;
+                bannerHeight = (double)Application.Current.Dispatcher.Invoke(new Func<double>(() => RDSAgentInitAlertBorder.RenderSize.Height)) + 7;
                 Logger.DEBUGMSG("RDSUpdateBannerAlignment :  bannerHeight - " + bannerHeight);
             }
 
