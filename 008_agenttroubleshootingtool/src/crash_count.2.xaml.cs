@@ -35,6 +35,7 @@ namespace agent_troubleshooting_tool
         //Method to determine whether any agent component has crashed
         public void if_crash()
         {
+            global_data.if_crash = false;
             foreach (System.Data.DataRow dr in global_data.crash_info.Rows)
             {
                 if (Extensions.ToDouble(dr["value"]) > 3)
@@ -52,7 +53,7 @@ namespace agent_troubleshooting_tool
                     }
 
                 }
-                else
+                else if (!global_data.if_crash)
                 {
                     global_data.if_crash = false;
                 }
