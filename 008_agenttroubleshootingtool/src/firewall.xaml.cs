@@ -196,6 +196,7 @@ namespace agent_troubleshooting_tool
                     // The grid's rows and columns were cleared in Button_Click, so this rebuilds
                     // the whole view from the new global_data.
                     Window_Loaded(); }
+                else { textBlock2.Text = global_data.scanincomplete; rescan.Visibility = Visibility.Visible; viewbox1.Visibility = Visibility.Hidden; }
             }
         }
 
