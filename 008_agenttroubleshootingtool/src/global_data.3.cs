@@ -168,7 +168,7 @@ namespace agent_troubleshooting_tool
             else
             {
                 sw.Write("\"Reason\" : \"");
-                sw.Write(ad_failed_reason);
+                sw.Write(FormatData(ad_failed_reason));
                 sw.Write("\",");
                 sw.Write(Environment.NewLine);
                 sw.Write("\"Connectivity\" : \"Failed\"\n");
@@ -208,8 +208,8 @@ namespace agent_troubleshooting_tool
             }
             else
             {
-                // A null firewall_status writes this text with no property name.
-                sw.Write("Not Available");
+                // A null firewall_status writes "Not Available" as the "enabled" property.
+                sw.Write("\"enabled\" : \"Not Available\"");
                 sw.Write(Environment.NewLine);
             }
             sw.Write("},");
