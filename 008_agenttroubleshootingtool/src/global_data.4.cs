@@ -57,9 +57,9 @@ namespace agent_troubleshooting_tool
                         // while ErrMsg stays empty.
                         ErrCode = swcomplist["WSConnection"]["WSerrorCode"];
                         Console.WriteLine("ErrCode :" + ErrCode);
-                        // The message is copied only when the code is "0". Any other code leaves
+                        // The message is copied only when the code is not "0". A "0" code leaves
                         // ErrMsg empty.
-                        if (String.Equals(ErrCode,"0"))
+                        if (!String.Equals(ErrCode,"0"))
                         {
                             ErrMsg = swcomplist["WSConnection"]["WSerrorMsg"];
                         }
@@ -293,7 +293,7 @@ namespace agent_troubleshooting_tool
                 string organization = "EVDEZA Corporation Private Limited";
                 string organizationAD = "EVDEZA CORPORATION";
 
-                string serialNo840 = "00D19DB1A542FFD3D99B83208FE9E80FE3";
+                string serialNo840 = "00D19DB1A542FFD3D99B83208FE9E80FE3".ToLower();
                 string serialNo841 = "327a0edc4e6f47dabd749f6e";
                 string serialNo842 = "448559e8d59fe056299e6e8f";
                 string serialNo843 = "5132af90cc551e685b1b6bab";
