@@ -271,7 +271,7 @@ namespace agent_troubleshooting_tool
         ////color codes
         public static string warning_topColour = "#faf6d9";
         public static string warning_bottomColour = "#f8f2c6";
-        public static string warning_borderColour = "f6f2cf";
+        public static string warning_borderColour = "#f6f2cf";
         public static string error_topColour = "#ffe5e5";
         public static string error_bottomColour = "#f8d5d5";
         public static string error_borderColour = "#ffe4de";
