@@ -187,7 +187,7 @@ namespace agent_troubleshooting_tool
             cdc_resolvedc        = I18Handler.GetValueForKey("dc.agent.troubleshootingtool.conn_server.resolvedc");
             cdc_resolvepmp       = I18Handler.GetValueForKey("dc.agent.troubleshootingtool.conn_server.resolvepmp");
             cdc_resolvevmp       = I18Handler.GetValueForKey("dc.agent.troubleshootingtool.conn_server.resolvevmp");
-            cdc_resolvevmp       = I18Handler.GetValueForKey("dc.agent.troubleshootingtool.conn_server.resolveues");
+            cdc_resolveues       = I18Handler.GetValueForKey("dc.agent.troubleshootingtool.conn_server.resolveues");
             cdc_resolveacp       = I18Handler.GetValueForKey("dc.agent.troubleshootingtool.conn_server.resolveacp");
             cdc_resolvedlp       = I18Handler.GetValueForKey("dc.agent.troubleshootingtool.conn_server.resolvedlp");
             cdc_resolvedcp       = I18Handler.GetValueForKey("dc.agent.troubleshootingtool.conn_server.resolvedcp");
