@@ -112,7 +112,9 @@ namespace agent_troubleshooting_tool
 
             // Keeps one row per "item", so a key read twice is listed once.
             global_data.proxy_info = global_data.RemoveDuplicateRows(global_data.proxy_info, "item");
-            // Only these three combinations change the view. Rows present with proxy_isenabled
+            viewbox1.Visibility = System.Windows.Visibility.Hidden;
+            rescan.Visibility = System.Windows.Visibility.Visible;
+            // Only these three combinations change the text and grid. Rows present with proxy_isenabled
             // other than "yes" leave textBlock2 and the grid as they were.
             if (global_data.proxy_info.Rows.Count > 0 && global_data.proxy_isenabled == "yes")
             {
@@ -138,8 +140,8 @@ namespace agent_troubleshooting_tool
         private void Button_Click(object sender, RoutedEventArgs e)
         {
 
-            // Hidden for the duration of the rescan. It is shown again only by the branch that
-            // fills the grid.
+            // Hidden for the duration of the rescan. It is shown again when the rescan
+            // completes.
             rescan.Visibility = System.Windows.Visibility.Hidden;
             // New workers on every click, because check_proxy and agentWorker_DoWork attach
             // handlers each time. Reusing an instance would run each handler more than once.
