@@ -187,7 +187,7 @@ namespace agent_troubleshooting_tool
                 textBlock2.Text = global_data.scanincomplete;
             }
 
-            if (global_data.proxy_info.Rows.Count == 0 && global_data.proxy_isenabled == "no")
+            if (global_data.proxy_isenabled == "no")
             {
                 textBlock2.Visibility = Visibility.Visible;
                 textBlock2.Text = global_data.proxy_textBlock2_notenable;
