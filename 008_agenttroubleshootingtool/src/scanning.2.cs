@@ -356,6 +356,7 @@ namespace agent_troubleshooting_tool
             }
             catch (Exception)
             {
+                e.Result = "Failure";
                 
             }
         }
