@@ -142,10 +142,11 @@ namespace agent_troubleshooting_tool
                             global_data.ad_data.SyncAdd(new object[] { "Machine-" + Machine + " Groups", "Machine", "Group", Machine, "Unable to fetch" });
                         }
 
-                        // In the snapshot path, this compares the live machine and domain names,
-                        // not values from the snapshot. When they are equal the user is signed in
-                        // to a local account, so the domain check is reported as disabled.
-                        if (Environment.MachineName != Environment.UserDomainName)
+                        // In the snapshot path, this compares the snapshot's machine name with the
+                        // domain part of its user name, ignoring case. When they are equal the user
+                        // is signed in to a local account, so the domain check is reported as disabled.
+                        string snapshot_domain = (Current_User != null && Current_User.Contains("\\")) ? Current_User.Substring(0, Current_User.IndexOf('\\')) : Environment.UserDomainName;
+                        if (!string.Equals(Machine ?? Environment.MachineName, snapshot_domain, StringComparison.OrdinalIgnoreCase))
                         {
                             e.Result = "Success";
                         }
@@ -333,6 +334,7 @@ namespace agent_troubleshooting_tool
             }
             catch (Exception)
             {
+                e.Result = "Failure";
             }
         }
 
