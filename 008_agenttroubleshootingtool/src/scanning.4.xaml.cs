@@ -56,7 +56,8 @@ namespace agent_troubleshooting_tool
                     global_data.service_status.SyncAdd(new object[] { serviceName, str2 });
                     if (global_data.pmpordc == 1)
                     {
-                        str = oper.get_status("WelreRel UEMS - Remote Control");
+                        if (!global_data.IsLoadFromJson)
+                            str = oper.get_status("WelreRel UEMS - Remote Control");
                         global_data.service_status.SyncAdd(new object[] { "WelreRel UEMS - Remote Control", str });
                     }
 
@@ -623,8 +624,8 @@ namespace agent_troubleshooting_tool
                         else
                             if (result_src == null)
                         {
-                            // The general summary page is built once and reused. Once a details
-                            // object exists, its cached content is shown again without rebuilding.
+                            // The general summary page is built fresh each time. Any previous
+                            // details page is closed first, and its cached content is cleared.
                             if (global_data.result_summary_obj == null)
                             {
                                 other_details_obj = new details();
@@ -634,7 +635,12 @@ namespace agent_troubleshooting_tool
                             }
                             else
                             {
-                                other_content = global_data.result_summary;
+                                global_data.result_summary = null;
+                                global_data.result_summary_obj.Close();
+                                other_details_obj = new details();
+                                global_data.result_summary_obj = other_details_obj;
+                                other_content = other_details_obj.Content;
+                                global_data.result_summary = other_content;
                             }
                         }
                         // Saves the scanning view currently in the frame so that home_Click can
