@@ -106,7 +106,7 @@ namespace agent_troubleshooting_tool
                         // Default port for the server row; a DCServerPort value read below
                         // replaces it.
                         port = "443";
-                        connected = 1;
+                        connected = 0;
 
                         string serverNameString = "";
                         string serverError = "";
@@ -240,6 +240,7 @@ namespace agent_troubleshooting_tool
                                     var jsonData = global_data.Parse(res) as Dictionary<string, object>;
                                     if (jsonData != null)
                                     {
+                                        connected = 1;
 
                                         // A missing key, or a value that is not a JSON object,
                                         // gives null here, and that host then gets no row.
@@ -260,7 +261,7 @@ namespace agent_troubleshooting_tool
                                             // Convert.ToInt32 cannot parse throws into the outer
                                             // catch, which ends the whole scan as "Failure".
                                             serverErr = serverNameDict.ContainsKey("ErrorCode") ? Convert.ToInt32(serverNameDict["ErrorCode"]) : 0;
-                                            if (serverErr == 0)
+                                            if (serverErr != 1)
                                             {
                                                 connected = 0;
                                             }
@@ -271,7 +272,7 @@ namespace agent_troubleshooting_tool
                                             cdnNameString = cdnServerJsonDict.ContainsKey("Name") ? cdnServerJsonDict["Name"] as string : null;
                                             cdnErrString = cdnServerJsonDict.ContainsKey("ErrorString") ? (cdnServerJsonDict["ErrorString"] as string) : null;
                                             cdnErr = cdnServerJsonDict.ContainsKey("ErrorCode") ? Convert.ToInt32(cdnServerJsonDict["ErrorCode"]) : 0;
-                                            if (cdnErr == 0)
+                                            if (cdnErr != 1)
                                             {
                                                 connected = 0;
                                             }
@@ -281,7 +282,7 @@ namespace agent_troubleshooting_tool
                                             dsNameString = dsServerJsonDict.ContainsKey("Name") ? dsServerJsonDict["Name"] as string : null;
                                             dsErrString = dsServerJsonDict.ContainsKey("ErrorString") ? (dsServerJsonDict["ErrorString"] as string) : null;
                                             dsErr = dsServerJsonDict.ContainsKey("ErrorCode") ? Convert.ToInt32(dsServerJsonDict["ErrorCode"]) : 0;
-                                            if (dsErr == 0)
+                                            if (dsErr != 1)
                                             {
                                                 connected = 0;
                                             }
@@ -291,7 +292,7 @@ namespace agent_troubleshooting_tool
                                             patchDB1NameStr = patchDB1ServerNameDict.ContainsKey("Name") ? patchDB1ServerNameDict["Name"] as string : null;
                                             patchDB1ErrStr = patchDB1ServerNameDict.ContainsKey("ErrorString") ? (patchDB1ServerNameDict["ErrorString"] as string) : null;
                                             patchDB1Err = patchDB1ServerNameDict.ContainsKey("ErrorCode") ? Convert.ToInt32(patchDB1ServerNameDict["ErrorCode"]) : 0;
-                                            if (patchDB1Err == 0)
+                                            if (patchDB1Err != 1)
                                             {
                                                 connected = 0;
                                             }
@@ -301,7 +302,7 @@ namespace agent_troubleshooting_tool
                                             patchDB2NameStr = patchDB2ServerNameDict.ContainsKey("Name") ? patchDB2ServerNameDict["Name"] as string : null;
                                             patchDB2ErrStr = patchDB2ServerNameDict.ContainsKey("ErrorString") ? (patchDB2ServerNameDict["ErrorString"] as string) : null;
                                             patchDB2Err = patchDB2ServerNameDict.ContainsKey("ErrorCode") ? Convert.ToInt32(patchDB2ServerNameDict["ErrorCode"]) : 0;
-                                            if (patchDB2Err == 0)
+                                            if (patchDB2Err != 1)
                                             {
                                                 connected = 0;
                                             }
@@ -350,6 +351,7 @@ namespace agent_troubleshooting_tool
                             dsErr = global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "Download Server Name", out dsErrString);
                             patchDB1Err = global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "Patch DB1 Server Name", out patchDB1ErrStr);
                             patchDB2Err = global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "Patch DB2 Server Name", out patchDB2ErrStr);
+                            connected = (serverErr == 1 && cdnErr == 1 && dsErr == 1 && patchDB1Err == 1 && patchDB2Err == 1) ? 1 : 0;
                         }
                         
                         // EC server name resolution
@@ -573,6 +575,7 @@ namespace agent_troubleshooting_tool
                             err3 = global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "DCServerIPAddress", out rerr3);
                             err4 = global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "DCServerFlatName", out rerr4);
                             err5 = global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "DCServerSecIPAddress", out rerr5);
+                            connected = (err1 == 1 ? 1 : 0) + (err2 == 1 ? 1 : 0) + (err3 == 1 ? 1 : 0) + (err4 == 1 ? 1 : 0) + (err5 == 1 ? 1 : 0);
                         }
                         
 
@@ -704,9 +707,9 @@ namespace agent_troubleshooting_tool
                     }
                 }
             } catch (Exception ex) {
-                // Exceptions are only logged. e.Result then stays null, and the completion handler
-                // below will throw when it reads it.
+                // Exceptions are logged and the run is reported as "Failure".
                 Logger.USERMSG(ex.Message);
+                e.Result = "Failure";
             }
         }
         /// <summary>
