@@ -410,6 +410,8 @@ namespace agent_troubleshooting_tool
                             retVal3 = global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "Download Server Name", out dsServerMessage);
                             retVal4 = global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "Patch DB1 Server Name", out patchdbServer1Message);
                             retVal5 = global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "Patch DB2 Server Name", out patchdbServer2Message);
+                            if (retVal1 == 0 || retVal2 == 0 || retVal3 == 0 || retVal4 == 0 || retVal5 == 0)
+                                s = 0;
                         }
 
                         // A row is added only when both its name and its message are non-empty and
@@ -669,6 +671,12 @@ namespace agent_troubleshooting_tool
                             ipRetVal = global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "DCServerIPAddress", out ipStatus);
                             flatNameRetVal = global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "DCServerFlatName", out flatNameStatus);
                             secIpRetVal = global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "DCServerSecIPAddress", out secIpStatus);
+                            bLastAccessSuccess = lastAccessRetVal == 1;
+                            bServerNameSuccess = serverNameRetVal == 1;
+                            bIPAddrSuccess = ipRetVal == 1;
+                            bFlatNameSuccess = flatNameRetVal == 1;
+                            bSecIPAddrSuccess = secIpRetVal == 1;
+                            s = (bLastAccessSuccess ? 1 : 0) + (bServerNameSuccess ? 1 : 0) + (bIPAddrSuccess ? 1 : 0) + (bFlatNameSuccess ? 1 : 0) + (bSecIPAddrSuccess ? 1 : 0);
                         }
 
                         // With the secure connection type 1 certificate, on-premises, the
@@ -928,6 +936,7 @@ namespace agent_troubleshooting_tool
             catch (Exception Ex)
             {
                 Logger.USERMSG(Ex.Message);
+                e.Result = "Failure";
             }
 
         }
