@@ -342,7 +342,8 @@ namespace agent_troubleshooting_tool
 			catch (Exception ex)
 			{
 				// errorString is still null if the exception is thrown before any error string is
-				// assigned. In that case CompareTo throws again inside this catch block.
+				// assigned. In that case the exception message is used instead.
+				errorString = errorString ?? ex.Message;
 				if (errorString.CompareTo("Connection established.") != 0)
 				{
 					e.Result = "Failure";
@@ -475,6 +476,7 @@ namespace agent_troubleshooting_tool
 			catch (Exception ex)
 			{
 				Logger.USERMSG(ex.Message, new object[0]);
+				e.Result = "Failure";
 			}
 		}
 
