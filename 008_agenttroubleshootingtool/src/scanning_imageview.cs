@@ -310,6 +310,7 @@ namespace agent_troubleshooting_tool
 			}
 			catch (Exception ex)
 			{
+				errorMessage = errorMessage ?? ex.Message;
 				// Inside the catch, the outcome is Success only when errorMessage equals
 				// "Connection established."; every other message records a Failed row for
 				// DistributionLastAccessName.
@@ -451,6 +452,7 @@ namespace agent_troubleshooting_tool
 			}
 			catch (Exception ex)
 			{
+				e.Result = "Failure";
 				Logger.USERMSG(ex.Message, new object[0]);
 			}
 		}
