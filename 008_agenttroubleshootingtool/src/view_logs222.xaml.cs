@@ -53,7 +53,7 @@ namespace agent_troubleshooting_tool
         /// </summary>
         List<TabItem> tabItems = new List<TabItem>();
         /// <summary>
-        /// Maps a tab header, which is the file name alone, to the full path. Reload and the
+        /// Maps a tab tag, which is the relative path without extension, to the full path. Reload and the
         /// external-open actions use it.
         /// </summary>
         Dictionary<string, string> tab_fileMap = new Dictionary<string, string>();
@@ -116,6 +116,7 @@ namespace agent_troubleshooting_tool
         /// Queue of folder changes recorded by the watcher handlers, with at most one row per path.
         /// </summary>
         DataTable fileChanges;
+        readonly object fileChangesLock = new object();
 
         /// <summary>
         /// The texts must load before the labels and tooltips below read them. The language comes
@@ -582,11 +583,14 @@ namespace agent_troubleshooting_tool
             // file raising Created and then Changed stays recorded as Created, which drives the
             // full-reload prompt.
             int check = 0;
-            foreach (DataRow row in fileChanges.Rows)
-                if (row["fileName"].ToString() == e.FullPath)
-                    check = 1;
-            if(check == 0)
-                fileChanges.Rows.Add(e.FullPath, sb, e.ChangeType.ToString());
+            lock (fileChangesLock)
+            {
+                foreach (DataRow row in fileChanges.Rows)
+                    if (row["fileName"].ToString() == e.FullPath)
+                        check = 1;
+                if(check == 0)
+                    fileChanges.Rows.Add(e.FullPath, sb, e.ChangeType.ToString());
+            }
         }
 
         private void OnRenamed(object sender, RenamedEventArgs e)
@@ -604,11 +608,14 @@ namespace agent_troubleshooting_tool
             sb.Append("    ");
             sb.Append(DateTime.Now.ToString());
             int check = 0;
-            foreach (DataRow row in fileChanges.Rows)
-                if (row["fileName"].ToString() == e.OldFullPath)
-                    check = 1;
-            if (check == 0)
-                fileChanges.Rows.Add(e.OldFullPath, sb, e.ChangeType.ToString(), e.Name);
+            lock (fileChangesLock)
+            {
+                foreach (DataRow row in fileChanges.Rows)
+                    if (row["fileName"].ToString() == e.OldFullPath)
+                        check = 1;
+                if (check == 0)
+                    fileChanges.Rows.Add(e.OldFullPath, sb, e.ChangeType.ToString(), e.Name);
+            }
         }
 
         #endregion
@@ -787,8 +794,8 @@ namespace agent_troubleshooting_tool
                 expand_text.ContextMenu = null;
                 expand_text.MouseLeftButtonDown += new MouseButtonEventHandler(textBoxExpand_Click);
                 expand_text.MouseLeftButtonUp += new MouseButtonEventHandler(textBoxExpand_Release);
-                // The tag is the representative's relative path, and the popup uses it as the
-                // prefix for the group's versions.
+                // The tag is the representative's relative path, and the popup uses it to find
+                // the group's versions.
                 expand_text.Tag = fileName;
                 expand_text.Cursor = Cursors.Hand;
 
@@ -958,6 +965,14 @@ namespace agent_troubleshooting_tool
             return Path.ChangeExtension(relativePath, null);
         }
 
+        private string groupDisplayName(string tag)
+        {
+            foreach (DataRow row in file_info.Rows)
+                if (GetRelativePathWithoutExtension(row["fileName"].ToString()) == tag)
+                    return row["displayName"].ToString();
+            return null;
+        }
+
         public string AppendSlashIfMissing(string path)
         {
             if(!path.EndsWith(Path.DirectorySeparatorChar.ToString()))
@@ -976,16 +991,16 @@ namespace agent_troubleshooting_tool
             popup_grid.Children.Clear();
             TextBlock tb = e.Source as TextBlock;
             List<String> fileNames = new List<String>();
+            string groupName = groupDisplayName(tb.Tag.ToString());
 
             foreach(DataRow row in file_info.Rows)
             {
                 string fileName_withPath = row["fileName"].ToString();
                 string tempfilename = GetRelativePathWithoutExtension(fileName_withPath);
 
-                // A file is listed when its relative path starts with the tag and the rest is
-                // digits or nothing. With the tag dcagentservice, the popup lists dcagentservice
-                // and dcagentservice2 but not dcagentserviceaccess.
-                if (tempfilename.IndexOf(tb.Tag.ToString()) == 0 && fileName_Compare(tempfilename, tb.Tag.ToString()))
+                // A file is listed when it is a grouped row sharing the display name of the
+                // entry whose relative path is the tag, whatever folder it is in.
+                if ((int)row["level"] == 3 && row["displayName"].ToString() == groupName)
                     fileNames.Add(tempfilename);
             }
 
@@ -1040,13 +1055,14 @@ namespace agent_troubleshooting_tool
             FrameworkElement fe = e.Source as FrameworkElement;
             Popup.PlacementTarget = fe;
             List<String> fileNames = new List<String>();
+            string groupName = groupDisplayName(fe.Tag.ToString());
 
             foreach (DataRow row in file_info.Rows)
             {
                 string fileName_withPath = row["fileName"].ToString();
                 string tempfileName = GetRelativePathWithoutExtension(fileName_withPath);
 
-                if (tempfileName.IndexOf(fe.Tag.ToString()) == 0 && fileName_Compare(tempfileName, fe.Tag.ToString()))
+                if ((int)row["level"] == 3 && row["displayName"].ToString() == groupName)
                     fileNames.Add(tempfileName);
             }
 
@@ -1355,16 +1371,17 @@ namespace agent_troubleshooting_tool
                 string fileName_withPath = (string)row["fileName"];
                 string fileName = GetRelativePathWithoutExtension(fileName_withPath);
 
+                int matchedLength = 0;
                 foreach(string key in displayNames.Keys)
                 {
-                    // There is no break, so when several keys are contained in the name, a later
-                    // match overwrites an earlier one. For example, dcagentserviceaccess contains
-                    // both dcagentservice and dcagentserviceaccess, and the one that wins depends
-                    // on the order the dictionary yields its keys.
-                    if (fileName.Contains(key))
+                    // There is no break, so when several keys are contained in the name, the
+                    // longest one wins. For example, dcagentserviceaccess contains both
+                    // dcagentservice and dcagentserviceaccess, and takes the name of the latter.
+                    if (fileName.Contains(key) && key.Length > matchedLength)
                     {
                         row["displayName"] = displayNames[key];
                         check = 1;
+                        matchedLength = key.Length;
                     }
                 }
                 // Unmatched files keep their relative path as the display name. Paths are unique,
@@ -1399,8 +1416,8 @@ namespace agent_troubleshooting_tool
 
         /// <summary>
         /// Keeps the first level-3 row for each display name as the one tree entry for that group.
-        /// This follows Directory.GetFiles order, and that row's relative path becomes the prefix
-        /// the popup uses to list the group's versions.
+        /// This follows Directory.GetFiles order, and that row's relative path becomes the tag
+        /// the popup uses to find the group's versions.
         /// </summary>
         public void init_thirdLevelNodes()
         {
@@ -1577,11 +1594,9 @@ namespace agent_troubleshooting_tool
             fdreader.Zoom = fdreader.MinZoom + 10;
             newTab.Content = fdreader;
 
-            string getHeaderName = newTab.Header.ToString();
-            // Keyed by header, which is the file name alone. Add throws if another open tab
-            // already has the same file name, for example two logs with the same name in different
-            // subfolders.
-            tab_fileMap.Add(getHeaderName, fileName_withPath);
+            // Keyed by tag, the relative path without extension, which is unique among open
+            // tabs, so two logs with the same name in different subfolders get separate entries.
+            tab_fileMap.Add(newTab.Tag.ToString(), fileName_withPath);
 
             // Inserting at count - 1 keeps "+" last. For example, with [a, +], count is 2 and the
             // new tab goes to index 1, giving [a, new, +].
@@ -1696,7 +1711,7 @@ namespace agent_troubleshooting_tool
                 TabItem SelectItem = tabDynamic.SelectedItem as TabItem;
                 tabDynamic.DataContext = null;
                 tabItems.Remove(delete_tab);
-                tab_fileMap.Remove(delete_tab.Header.ToString());
+                tab_fileMap.Remove(delete_tab.Tag.ToString());
                 // Only "+" is left, so the whole list is emptied and no lone "+" tab stays
                 // visible.
                 if (tabItems.Count == 1)
@@ -1773,7 +1788,7 @@ namespace agent_troubleshooting_tool
         }
 
         /// <summary>
-        /// Looks up the path by the selected tab's header in tab_fileMap and replaces the document
+        /// Looks up the path by the selected tab's tag in tab_fileMap and replaces the document
         /// with the current file content.
         /// </summary>
         private void Reload_Click(object sender, RoutedEventArgs e)
@@ -1781,7 +1796,7 @@ namespace agent_troubleshooting_tool
             if (tabItems.Count > 0)
             {
                 TabItem ti = (TabItem)tabDynamic.SelectedItem;
-                string tabName = ti.Header.ToString();
+                string tabName = ti.Tag.ToString();
                 string fileName = tab_fileMap[tabName];
                 FlowDocumentReader fdreader = ti.Content as FlowDocumentReader;
 
@@ -1858,7 +1873,7 @@ namespace agent_troubleshooting_tool
                 TabItem SelectItem = tabDynamic.SelectedItem as TabItem;
                 tabDynamic.DataContext = null;
                 tabItems.Remove(delete_tab);
-                tab_fileMap.Remove(delete_tab.Header.ToString());
+                tab_fileMap.Remove(delete_tab.Tag.ToString());
                 if (tabItems.Count == 1)
                 {
                     tabItems.Clear();
@@ -1910,7 +1925,7 @@ namespace agent_troubleshooting_tool
             if (tabItems.Count > 0)
             {
                 TabItem ti = (TabItem)tabDynamic.SelectedItem;
-                string tabName = ti.Header.ToString();
+                string tabName = ti.Tag.ToString();
                 string fileName = tab_fileMap[tabName];
                 try
                 {
@@ -1928,7 +1943,7 @@ namespace agent_troubleshooting_tool
             if (tabItems.Count > 0)
             {
                 TabItem ti = (TabItem)tabDynamic.SelectedItem;
-                string tabName = ti.Header.ToString();
+                string tabName = ti.Tag.ToString();
                 string fileName = tab_fileMap[tabName];
                 try
                 {
@@ -1987,9 +2002,16 @@ namespace agent_troubleshooting_tool
         {
             if ((WindowState == WindowState.Maximized) || (WindowState == WindowState.Normal))
             {
-                if (fileChanges.Rows.Count > 0)
+                DataTable pending;
+                // Emptying the queue means each recorded change is asked about only once.
+                lock (fileChangesLock)
                 {
-                    foreach (DataRow row in fileChanges.Rows)
+                    pending = fileChanges.Copy();
+                    fileChanges.Rows.Clear();
+                }
+                if (pending.Rows.Count > 0)
+                {
+                    foreach (DataRow row in pending.Rows)
                     {
                         if (row["changeType"].ToString() == "Created")
                         {
@@ -2020,15 +2042,13 @@ namespace agent_troubleshooting_tool
                                 if (System.Windows.MessageBox.Show(messageBoxText, global_data.viewlog_msgbox_filechanged, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                                 {
                                     if (row["changeType"].ToString() == "Renamed")
-                                        Reload_file(row["newName"].ToString());
+                                        Reload_file(Path.Combine(global_data.logFolder_path, row["newName"].ToString()));
                                     else
                                         Reload_file(fileName_withPath);
                                 }
                             }
                         }
                     }                    
-                    // Emptying the queue means each recorded change is asked about only once.
-                    fileChanges.Rows.Clear();
                 }
             }
         }
