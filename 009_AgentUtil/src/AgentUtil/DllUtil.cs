@@ -72,7 +72,7 @@ namespace AgentUtil
             LoggerUtil.DebugLog("@@@ Inside InternetGetData @@@");
             try
             {
-                StringBuilder responseFromServer = new StringBuilder();
+                StringBuilder responseFromServer = new StringBuilder(500);
                 // int.Parse throws FormatException or OverflowException for a port that is not a
                 // 32-bit integer. That lands in the catch and returns false.
                 int httpStatusCode = InternetGetDataEx(GlobalVariables.serverName, int.Parse(GlobalVariables.serverPort), UrlToObtain, responseFromServer, true);
