@@ -188,6 +188,7 @@ namespace AgentUtil
                         Console.WriteLine("DownloadString : WebException : HTTP Status Desc : " + response.StatusDescription);
                         httpStatus.httpStatusCode = response.StatusCode;
                         httpStatus.httpStatusDescription = response.StatusDescription;
+                        response.Close();
                     }
                     else
                     {
