@@ -40,10 +40,10 @@ namespace AgentUtil
             {                
                 if (GlobalVariables.isProxyEnabled)
                 {
-                    if (!String.IsNullOrEmpty(GlobalVariables.ProxyPassword) && !String.IsNullOrEmpty(GlobalVariables.ProxyServer) && !String.IsNullOrEmpty(GlobalVariables.ProxyUserName))
+                    if (!String.IsNullOrEmpty(GlobalVariables.ProxyServer))
                     {
-                        // This leaves the flag true only when the user name, password and server
-                        // are all set. Otherwise the shared global is switched off, and that
+                        // This leaves the flag true whenever the server is set; the user name and
+                        // password are optional. Otherwise the shared global is switched off, and that
                         // change persists for every later request.
                         GlobalVariables.isProxyEnabled = true;
                         proxyParams.ProxyPassword = GlobalVariables.ProxyPassword;
