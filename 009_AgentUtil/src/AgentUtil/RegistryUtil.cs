@@ -116,7 +116,7 @@ namespace AgentUtil
                 {
                     LoggerUtil.ErrorLog("DeleteRegistryValue : key : {0} is not Found", keyName);
                 }
-                else if (ReadRegistryValue(registryHive, keyName, valueName) == null)
+                else if (ReadRegistryValue(registryHive, keyName, valueName, null, is32BitCompatible) == null)
                 {
                     LoggerUtil.ErrorLog("DeleteRegistryValue : key : {0} : Value : {1} is not Found",
                         keyName, valueName);
