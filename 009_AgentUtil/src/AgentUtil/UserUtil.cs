@@ -426,10 +426,10 @@ namespace AgentUtil
             DomainName = string.Empty;
 
             LoggerUtil.DebugLog("@@@ Inside GetPhysicallyLoggedOnUserName @@@");
+            IntPtr ppSessionInfo = IntPtr.Zero;
             try
             {
                 IntPtr server = IntPtr.Zero;
-                IntPtr ppSessionInfo = IntPtr.Zero;
                 Int32 count = 0;
                 Int32 ret = WTSEnumerateSessions(server, 0, 1, ref ppSessionInfo, ref count);
                 Int32 sizeOf = Marshal.SizeOf(typeof(WTS_SESSION_INFOW));
@@ -478,8 +478,8 @@ namespace AgentUtil
                             uint bytes = 0;
                             if (WTSQuerySessionInformationW(server, wTS_SESSION_INFO.SessionID, WTSInfoClass.WTSUserName, out buffer, out bytes) == true)
                             {
-                                IntPtr ptrVal = LocalAlloc(0, new UIntPtr((uint)buffer.ToInt32()));
-                                CopyMemory(ptrVal, buffer, (uint)IntPtr.Size);
+                                IntPtr ptrVal = LocalAlloc(0, new UIntPtr(bytes));
+                                CopyMemory(ptrVal, buffer, bytes);
                                 LoggerUtil.DebugLog("GetPhysicallyLoggedOnUserName : UserName : {0}", Marshal.PtrToStringUni(ptrVal));
                                 LocalFree(ptrVal);
                             }
@@ -492,7 +492,7 @@ namespace AgentUtil
 
                             WTSQuerySessionInformationW(server, wTS_SESSION_INFO.SessionID, WTSInfoClass.WTSClientProtocolType, out ptrProto, out bytes);
 
-                            Int32 intProtoType = Marshal.ReadInt32(ptrProto);
+                            Int32 intProtoType = Marshal.ReadInt16(ptrProto);
 
                             WTS_PROTOCOL_TYPE protoType = (WTS_PROTOCOL_TYPE)intProtoType;
                             LoggerUtil.DebugLog("GetPhysicallyLoggedOnUserName : Client Protocol Type : {0}", protoType);
@@ -530,6 +530,13 @@ namespace AgentUtil
             catch (Exception e)
             {
                 LoggerUtil.ErrorLog("GetPhysicallyLoggedOnUserName : Exception Caught : {0}\n{1}", e.Message, e.StackTrace);
+            }
+            finally
+            {
+                if (ppSessionInfo != IntPtr.Zero)
+                {
+                    WTSFreeMemory(ppSessionInfo);
+                }
             }
             LoggerUtil.DebugLog("@@@ End of GetPhysicallyLoggedOnUserName @@@");
             return false;
