@@ -155,7 +155,7 @@ namespace AgentUtil
             {
                 bool result = false;
                 Guid requestMessageId = Guid.NewGuid();
-                netmq.SocketEvents monitorEvents = netmq.SocketEvents.Closed;
+                netmq.SocketEvents monitorEvents = netmq.SocketEvents.Closed | netmq.SocketEvents.Disconnected;
                 
                 LoggerUtil.InfoLog($"Message-Id : {requestMessageId}", "SendWithPoller");
 
