@@ -47,8 +47,8 @@ namespace AgentUtil
 	                    string value = line.Substring(index + 1).Trim();
 	
 	                    // One pair of matching outer quotes is stripped, so "\"Hi\"" becomes Hi; a
-	                    // lone quote character has length 1 and also matches both tests.
-	                    if ((value.StartsWith("\"") && value.EndsWith("\"")) || (value.StartsWith("'") && value.EndsWith("'")))
+	                    // lone quote character has length 1 and is kept as it is.
+	                    if (value.Length >= 2 && ((value.StartsWith("\"") && value.EndsWith("\"")) || (value.StartsWith("'") && value.EndsWith("'"))))
 	                    {
 	                        value = value.Substring(1, value.Length - 2);
 	                    }

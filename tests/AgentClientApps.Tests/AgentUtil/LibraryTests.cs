@@ -60,10 +60,11 @@ namespace AgentClientApps.Tests.AgentUtilTests
             using (TempFolder folder = new TempFolder())
             {
                 string file = folder.File("AgentApplicationResources.properties",
-                    "# comment\n[i18n]Title[/i18n]=\"Agent Details\"\nformula=a=b\nformula=second\n");
+                    "# comment\nquote=\"\n[i18n]Title[/i18n]=\"Agent Details\"\nformula=a=b\nformula=second\n");
                 PropertyFileLoader loader = new PropertyFileLoader(file);
                 Assert.Equal("Agent Details", loader.GetI18NValue(loader.ConvertToI18NKey("Title")));
                 Assert.Equal("a=b", loader.GetI18NValue("formula"));
+                Assert.Equal("\"", loader.GetI18NValue("quote"));
                 Assert.Equal("missing", loader.GetI18NValue("missing"));
             }
         }
