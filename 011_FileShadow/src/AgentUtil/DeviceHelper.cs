@@ -177,6 +177,14 @@ namespace AgentUtil
                     {
                         Guid guid = new Guid();
                         deviceInfoSet = NativeMethods.SetupDiGetClassDevs(ref guid, null, IntPtr.Zero, SetupDiGetClassDevsFlags.Present | SetupDiGetClassDevsFlags.AllClasses);
+                        foreach (DeviceInfoData data in GetDeviceInfoData(deviceInfoSet))
+                        {
+                            if (String.Equals(GetDeviceInstanceId(deviceInfoSet, data), deviceInstancePath, StringComparison.OrdinalIgnoreCase))
+                            {
+                                deviceInfoData = data;
+                                break;
+                            }
+                        }
 
                         string driverServiceName = "";
 
@@ -184,6 +192,7 @@ namespace AgentUtil
                         // A failed property read gives a zero pointer and so a null string. The
                         // comparisons below then fail, and the device stays unknown.
                         driverServiceName = new StringBuilder(IntPtrToString(ptr)).ToString();
+                        Marshal.FreeHGlobal(ptr);
 
                         // Check whether the device is Serial Ports
                         if (String.Equals(driverServiceName, SERVICENAME_SERIAL_PORTS, StringComparison.OrdinalIgnoreCase) || string.Equals(driverServiceName, SERVICENAME_USB_SERIAL_PORTS, StringComparison.OrdinalIgnoreCase))
@@ -345,6 +354,7 @@ namespace AgentUtil
 
                 if (!bResult)
                 {
+                    Marshal.FreeHGlobal(ptrPropertyBuffer);
                     ptrPropertyBuffer = IntPtr.Zero;
                 }
             }
@@ -668,6 +678,36 @@ namespace AgentUtil
             return Marshal.PtrToStringAuto(intPtr);
         }
 
+        private static string GetDevicePropertyString(SafeDeviceInfoSetHandle handle, DeviceInfoData deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum property)
+        {
+            IntPtr ptr = GetDeviceProperty(handle, deviceInfoData, property);
+            try
+            {
+                return IntPtrToString(ptr);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(ptr);
+            }
+        }
+
+        private static int GetDevicePropertyInt32(SafeDeviceInfoSetHandle handle, DeviceInfoData deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum property)
+        {
+            IntPtr ptr = GetDeviceProperty(handle, deviceInfoData, property);
+            if (ptr == IntPtr.Zero)
+            {
+                return 0;
+            }
+            try
+            {
+                return Marshal.ReadInt32(ptr);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(ptr);
+            }
+        }
+
         /// <summary>
         /// Shared by the loaders and GetParentDeviceInstanceId. It is overwritten by every load
         /// call.
@@ -704,8 +744,8 @@ namespace AgentUtil
                 List<string> filterDeviceId = new List<string>();
                 foreach (DeviceInfoData deviceInfoData in deviceInfoDatas)
                 {
-                    string deviceClassName = IntPtrToString(GetDeviceProperty(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CLASS));
-                    string deviceClassDesc = Marshal.PtrToStringAuto(GetDeviceProperty(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC));
+                    string deviceClassName = GetDevicePropertyString(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CLASS);
+                    string deviceClassDesc = GetDevicePropertyString(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC);
                     string deviceInstancePath = GetDeviceInstanceId(deviceInfoSet, deviceInfoData);
                     int deviceTypeIdFound = GetDeviceEnumClass(deviceClassName, deviceClassDesc, deviceInstancePath, deviceInfoData);
                     if (deviceTypeIdFound == (int)DeviceClasEnum.EM_DEVICECLASS_DISKDRIVE)
@@ -719,8 +759,8 @@ namespace AgentUtil
 
                 foreach (DeviceInfoData deviceInfoData in deviceInfoDatas)
                 {
-                    string deviceClassName = IntPtrToString(GetDeviceProperty(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CLASS));
-                    string deviceClassDesc = Marshal.PtrToStringAuto(GetDeviceProperty(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC));
+                    string deviceClassName = GetDevicePropertyString(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CLASS);
+                    string deviceClassDesc = GetDevicePropertyString(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC);
                     string deviceInstancePath = GetDeviceInstanceId(deviceInfoSet, deviceInfoData);
                     int deviceTypeIdFound = GetDeviceEnumClass(deviceClassName, deviceClassDesc, deviceInstancePath, deviceInfoData);
 
@@ -765,7 +805,7 @@ namespace AgentUtil
                             // Config flags are read as a 32-bit integer from the property buffer.
                             // The enabled/disabled status below is an exact comparison against the
                             // disabled value, not a bit test.
-                            int configFlagsFound = Marshal.ReadInt32(GetDeviceProperty(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CONFIGFLAGS));
+                            int configFlagsFound = GetDevicePropertyInt32(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CONFIGFLAGS);
 
                             if (configFlagsToCompare == -1 || configFlagsFound == configFlagsToCompare)
                             {
@@ -785,10 +825,10 @@ namespace AgentUtil
 
                                 // The friendly name is preferred, then the device description,
                                 // then "Unknown". This way every entry has a non-empty name.
-                                deviceName = Marshal.PtrToStringAuto(GetDeviceProperty(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_FRIENDLYNAME));
+                                deviceName = GetDevicePropertyString(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_FRIENDLYNAME);
                                 if (string.IsNullOrEmpty(deviceName))
                                 {
-                                    deviceName = Marshal.PtrToStringAuto(GetDeviceProperty(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC));
+                                    deviceName = GetDevicePropertyString(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC);
                                 }
 
                                 if (string.IsNullOrEmpty(deviceName))
@@ -902,9 +942,9 @@ namespace AgentUtil
                     {
                         // Config flags are read before classification. Here they only set the
                         // Enabled/Disabled status and are not used for filtering.
-                        int configFlagsFound = Marshal.ReadInt32(GetDeviceProperty(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CONFIGFLAGS));
-                        string deviceClassName = IntPtrToString(GetDeviceProperty(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CLASS));
-                        string deviceClassDesc = Marshal.PtrToStringAuto(GetDeviceProperty(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC));
+                        int configFlagsFound = GetDevicePropertyInt32(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CONFIGFLAGS);
+                        string deviceClassName = GetDevicePropertyString(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CLASS);
+                        string deviceClassDesc = GetDevicePropertyString(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC);
                         int deviceTypeIdFound = GetDeviceEnumClass(deviceClassName, deviceClassDesc, deviceInstancePath, deviceInfoData);
 
                         if (deviceTypeIdFound > 0)
@@ -923,10 +963,10 @@ namespace AgentUtil
                             string deviceTypeStr = GetDeviceTypeStringFromEnum(deviceTypeIdFound);
                             string deviceName = string.Empty;
 
-                            deviceName = Marshal.PtrToStringAuto(GetDeviceProperty(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_FRIENDLYNAME));
+                            deviceName = GetDevicePropertyString(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_FRIENDLYNAME);
                             if (string.IsNullOrEmpty(deviceName))
                             {
-                                deviceName = Marshal.PtrToStringAuto(GetDeviceProperty(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC));
+                                deviceName = GetDevicePropertyString(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC);
                             }
 
                             if (string.IsNullOrEmpty(deviceName))
