@@ -122,10 +122,9 @@ namespace AgentUtil
                 else
                 {
                     // Existence is checked through ReadRegistryValue with a null default, so a
-                    // missing value returns null here. Because is32BitCompatible is passed as
-                    // true, that read always strips WOW6432Node even when this call was made with
-                    // false.
-                    object val = RegistryUtil.ReadRegistryValue(registryHive, keyName, valueName, null, true);
+                    // missing value returns null here. The same is32BitCompatible is passed on, so
+                    // the read uses the same key path as the one opened above.
+                    object val = RegistryUtil.ReadRegistryValue(registryHive, keyName, valueName, null, is32BitCompatible);
                     if (val == null)
                     {
                         LoggerUtil.ErrorLog("DeleteRegistryValue : key : {0} : Value : {1} is not Found", keyName, valueName);
