@@ -27,7 +27,7 @@ namespace AgentUtil
         static extern IntPtr LocalAlloc(UInt32 uFlags, UIntPtr uBytes);
         [DllImport(kernel32, SetLastError = true)]
         static extern IntPtr LocalFree(IntPtr hMem);
-        [DllImport(kernel32)]
+        [DllImport(kernel32, EntryPoint = "RtlMoveMemory")]
         public static extern void CopyMemory(IntPtr dest, IntPtr src, uint count);
         
         ///<summary>
@@ -433,9 +433,10 @@ namespace AgentUtil
 
                     // With zero or one active session there is nothing to choose between, so false
                     // is returned and the caller uses GetCurrentlyLoggedOnUser instead. The array
-                    // is not freed on this path.
+                    // is freed before returning on this path.
                     if (loggedinUserCount <= 1)
                     {
+                        WTSFreeMemory(ppSessionInfo);
                         LoggerUtil.DebugLog("@@@ End of GetPhysicallyLoggedOnUserName @@@");
                         return false;
                     }
@@ -468,8 +469,8 @@ namespace AgentUtil
 
                         if (bRes)
                         {
-                            IntPtr pRes = LocalAlloc(0, new UIntPtr((uint)pBuffer.ToInt32()));
-                            CopyMemory(pRes, pBuffer, (uint)IntPtr.Size);
+                            IntPtr pRes = LocalAlloc(0, new UIntPtr(pBytesReturned));
+                            CopyMemory(pRes, pBuffer, pBytesReturned);
                             LoggerUtil.DebugLog("GetPhysicallyLoggedOnUserName : UserName : {0}", Marshal.PtrToStringUni(pRes));
                             LocalFree(pRes);
                         }
@@ -481,9 +482,9 @@ namespace AgentUtil
                         IntPtr clientProtocolTypePtr = IntPtr.Zero;
                         bRes = WTSQuerySessionInformationW(serverHandle, si.SessionID, WTSInfoClass.WTSClientProtocolType, out clientProtocolTypePtr, out pBytesReturned);
 
-                        // The first integer in the returned buffer is taken as the client
+                        // The 16-bit value in the returned buffer is taken as the client
                         // protocol. A value of 0 means the session is on the physical console.
-                        Int32 protCategory = Marshal.ReadInt32(clientProtocolTypePtr);
+                        Int32 protCategory = bRes ? Marshal.ReadInt16(clientProtocolTypePtr) : -1;
                         WTS_PROTOCOL_TYPE wts_ProtCategory = (WTS_PROTOCOL_TYPE)protCategory;
 
                         LoggerUtil.DebugLog("GetPhysicallyLoggedOnUserName : Client Protocol Type : {0}", wts_ProtCategory);
