@@ -33,9 +33,10 @@ namespace selfserviceportal
         /// </summary>
         public T Dequeue()
         {
-            T result = list.First.Value;
+            T result;
             lock (writeLock)
             {
+                result = list.First.Value;
                 list.RemoveFirst();
             }
             return result;
