@@ -243,6 +243,13 @@ namespace selfserviceportal
                     {
                         dclogger.InfoLog(re.Message);
                     }
+                    // An item queued after the drain but before the reset above is served on the
+                    // next pass.
+                    if (global_data.installqueue.Count > 0)
+                    {
+                        global_data.mainthreadnotify.Set();
+                        global_data.queuenotify.Set();
+                    }
                 }
                 else if (global_data.updatenotify.WaitOne(0))
                 {
@@ -270,6 +277,11 @@ namespace selfserviceportal
         {
             // Runs when DoWork returns, which happens only after exitthread, so the window closes
             // together with the worker.
+            if (e.Error != null)
+            {
+                dclogger.InfoLog("InstallWorker_RunCompleted : " + e.Error.Message);
+                MessageBox.Show(e.Error.Message, global_data.info_heading, MessageBoxButton.OK, MessageBoxImage.Error);
+            }
             Close();
         }
 
