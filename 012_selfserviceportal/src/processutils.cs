@@ -281,7 +281,7 @@ namespace selfserviceportal
         public static UIntPtr GetRegistryHive(IntPtr dcProcessToken)
         {
 
-            // Returns UIntPtr.Zero when no token is given. Otherwise it returns the key opened by
+            // Returns UIntPtr.Zero when no token is given or it cannot be impersonated. Otherwise it returns the key opened by
             // RegOpenCurrentUser, which the caller owns.
             UIntPtr ret = UIntPtr.Zero;
 
@@ -291,14 +291,19 @@ namespace selfserviceportal
                 if (dcProcessToken != IntPtr.Zero)
                 {
                     //Impersonation the token given as parameter.
-                    processutils.ImpersonateLoggedOnUser(dcProcessToken);
-
-                    //HKEY_CURRENT_USER must be impersonated in order to receive
-                    //right hkey value.
-                    processutils.RegOpenCurrentUser(KEY_ALL_ACCESS, out ret);
-                    // Reverts right away so the calling thread does not keep acting as the token's
-                    // user.
-                    processutils.RevertToSelf();
+                    if (processutils.ImpersonateLoggedOnUser(dcProcessToken))
+                    {
+                        //HKEY_CURRENT_USER must be impersonated in order to receive
+                        //right hkey value.
+                        processutils.RegOpenCurrentUser(KEY_ALL_ACCESS, out ret);
+                        // Reverts right away so the calling thread does not keep acting as the token's
+                        // user.
+                        processutils.RevertToSelf();
+                    }
+                    else
+                    {
+                        dclogger.ErrorLog("GetRegistryHive : ImpersonateLoggedOnUser Error: " + Marshal.GetLastWin32Error());
+                    }
                 }
             }
             catch(Exception e)
