@@ -290,9 +290,13 @@ namespace selfserviceportal
             if (textRange.Text.Trim().Length >= 255)
             {
                 int offset = 0;
+                TextPointer start = reason_content.CaretPosition;
                 while (reason_content.CaretPosition.DeleteTextInRun(-1) == 0)
                 {
-                    reason_content.CaretPosition = reason_content.CaretPosition.GetPositionAtOffset((offset = offset - 1));
+                    TextPointer previous = start.GetPositionAtOffset((offset = offset - 1));
+                    if (previous == null)
+                        break;
+                    reason_content.CaretPosition = previous;
                 }
             }
         }
