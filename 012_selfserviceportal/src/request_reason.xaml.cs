@@ -99,8 +99,17 @@ namespace selfserviceportal
         {
             int sessionID=global_data.gv_CursessionID;
 
-            int retVal = SoftwareConfig.RaiseSoftwareRequest(sessionID, global_data.curapprovePackType, global_data.curapprovePackId, 
+            int retVal;
+            try
+            {
+                retVal = SoftwareConfig.RaiseSoftwareRequest(sessionID, global_data.curapprovePackType, global_data.curapprovePackId, 
                         request_reason_string, software_catalog.REQUEST, "--");    
+            }
+            catch (Exception ex)
+            {
+                dclogger.InfoLog("requestworker_DoWork : " + ex.Message);
+                retVal = -1;
+            }
             // Any non-zero return from the native call counts as failure; the error box shows
             // before the caller is signalled, so that signal waits until the user closes it.
             if (retVal != 0)
