@@ -29,10 +29,11 @@ namespace selfserviceportal
 
         public T Dequeue()
         {
-            T t = list.First.Value;
+            T t;
 
             lock (writeLock) 
             { 
+                t = list.First.Value;
                 list.RemoveFirst(); 
             }
 
