@@ -412,7 +412,12 @@ namespace selfserviceportal
                 var rewind = 0;
                 while (reason_content.CaretPosition.DeleteTextInRun(-1) == 0)
                 {
-                    reason_content.CaretPosition = reason_content.CaretPosition.GetPositionAtOffset(rewind -= 1);
+                    var previous = reason_content.CaretPosition.GetPositionAtOffset(rewind - 1);
+                    if (previous == null)
+                    {
+                        break;
+                    }
+                    reason_content.CaretPosition = previous;
                 }
             }          
         }
