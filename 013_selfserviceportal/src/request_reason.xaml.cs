@@ -190,10 +190,13 @@ namespace selfserviceportal
             {
                 int ix = 0;
                 // DeleteTextInRun returns 0 when there is nothing to delete at the caret, so the
-                // caret is moved back one more offset each pass until a character is removed.
+                // caret is moved back one position each pass until a character is removed.
                 while (reason_content.CaretPosition.DeleteTextInRun(-1) == 0)
                 {
-                    reason_content.CaretPosition = reason_content.CaretPosition.GetPositionAtOffset(--ix);
+                    TextPointer previous = reason_content.CaretPosition.GetPositionAtOffset(-1);
+                    if (previous == null)
+                        break;
+                    reason_content.CaretPosition = previous;
                 }
 
             }
