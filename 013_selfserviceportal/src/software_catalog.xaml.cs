@@ -190,7 +190,7 @@ namespace selfserviceportal
             }
             using (RegistryKey agentkey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(subKeyPath, true))
             {
-                if (agentkey.GetValue("SSPComputerMetaData") != null)
+                if (agentkey != null && agentkey.GetValue("SSPComputerMetaData") != null)
                 {
                     // Deleting the stored metadata versions appears to make the next update fetch
                     // the catalog in full again. isUIDconversion is set to 1 for the duration of
@@ -1584,11 +1584,14 @@ namespace selfserviceportal
                 // one id through resetqueue.
                 String lastactivecolld = global_data.resetqueue.Dequeue();
                 dclogger.InfoLog("ResetWorker_DoWork : Resetting progress for unique ID  : " + lastactivecolld);
-                    // The table is reloaded off the UI thread. Only the grid and filter updates
-                    // are marshalled to the dispatcher.
-                    swcataloglist.Clear();
-                    loadSWcatalogdata();
-                    LoadDatatoList();
+                    // The table is reloaded on the UI thread, so the grid and the filters never
+                    // read it while it is being refilled.
+                    this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate()
+                    {
+                        swcataloglist.Clear();
+                        loadSWcatalogdata();
+                        LoadDatatoList();
+                    });
                     if (lastactivecolld != null)
                     {
                         this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate()
@@ -1641,13 +1644,13 @@ namespace selfserviceportal
                 dclogger.InfoLog("TableupdateWorker_DoWork : waiting for Updatecatalognotify");
                 global_data.Updatecatalognotify.WaitOne();
                 dclogger.InfoLog("TableupdateWorker_DoWork:  Updatecatalognotify event received ");
-                swcataloglist.Clear();
-                global_data.swListtable.Clear();
-                global_data.swHistorytable.Clear();
-                loadSWcatalogdata();
-                LoadDatatoList();
                 this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate()
                 {
+                    swcataloglist.Clear();
+                    global_data.swListtable.Clear();
+                    global_data.swHistorytable.Clear();
+                    loadSWcatalogdata();
+                    LoadDatatoList();
                     InitializeFilterSearchDropDown(action_update);
                     // The grid is cleared before pagenavigation repopulates it from swcataloglist.
                     softwarecatalogGrid.Items.Clear();
@@ -1684,15 +1687,15 @@ namespace selfserviceportal
                 dclogger.InfoLog("TableupdateWorker_DoWork:  Updatecatalognotify event set ");
 
                // After a refresh, every approved request (Status_int 4) is queued for install.
-               DataRow[] five2rows =
-               global_data.swCatalogtable.Select("Status_int = 4");
-               foreach (DataRow dr in five2rows)
-               {
-                   global_data.swCatalog swdataoj = (global_data.swCatalog)GetdataItem(dr, new global_data.swCatalog());
-                   global_data.installqueue.Enqueue(swdataoj.PackID_ConfigType);
-               }
                this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate()
                {
+                   DataRow[] five2rows =
+                   global_data.swCatalogtable.Select("Status_int = 4");
+                   foreach (DataRow dr in five2rows)
+                   {
+                       global_data.swCatalog swdataoj = (global_data.swCatalog)GetdataItem(dr, new global_data.swCatalog());
+                       global_data.installqueue.Enqueue(swdataoj.PackID_ConfigType);
+                   }
                    updateGridButtons();
                });
 
@@ -1738,14 +1741,14 @@ namespace selfserviceportal
                 }
                 else if (Request_cancel_RtnValue == REQUEST_SUCCESS || Request_cancel_RtnValue == CANCEL_REQUEST_SUCCESS || Request_cancel_RtnValue == RESEND_REQUEST_SUCCESS)
                 {
-                    swcataloglist.Clear();
-                    global_data.swListtable.Clear();
-                    global_data.swHistorytable.Clear();
-                    loadSWcatalogdata();
-                    LoadDatatoList();
                     //Change filter counts on refreshing
                     this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate()
                     {
+                        swcataloglist.Clear();
+                        global_data.swListtable.Clear();
+                        global_data.swHistorytable.Clear();
+                        loadSWcatalogdata();
+                        LoadDatatoList();
                         InitializeFilterSearchDropDown(action_update);
                     });
 
@@ -2558,6 +2561,29 @@ namespace selfserviceportal
             //Set as content for the label
             Catalog_time.Content = catalogtimemsg;            
         }
+        private static string EscapeLikeValue(string value)
+        {
+            StringBuilder sb = new StringBuilder(value.Length);
+            foreach (char c in value)
+            {
+                switch (c)
+                {
+                    case '[':
+                    case ']':
+                    case '%':
+                    case '*':
+                        sb.Append('[').Append(c).Append(']');
+                        break;
+                    case '\'':
+                        sb.Append("''");
+                        break;
+                    default:
+                        sb.Append(c);
+                        break;
+                }
+            }
+            return sb.ToString();
+        }
         void search_TextChanged(object sender, RoutedEventArgs e)
         {
             try
@@ -2579,6 +2605,7 @@ namespace selfserviceportal
                         column = global_data.swCatalogdbcolumns[0];
                     }
                     dclogger.InfoLog("search_TextChanged : Search column and keyword are  " + column + "  " + arg.Keyword);
+                    string likeKeyword = EscapeLikeValue(arg.Keyword ?? string.Empty);
                     // Status_int holds codes, so text search runs on the display column Status.
                     if(String.Equals(column, "Status_int"))
                     {
@@ -2597,49 +2624,49 @@ namespace selfserviceportal
                         {
                             if (String.Equals(status.Status_Value, status_all))
                             {
-                                rows = global_data.swCatalogtable.Select(column + " like '%" + arg.Keyword + "%'");
+                                rows = global_data.swCatalogtable.Select(column + " like '%" + likeKeyword + "%'");
                             }
                             else if (String.Equals(status.Status_Value, status_install_failed))
                             {
-                                rows = global_data.swCatalogtable.Select(column + " like '%" + arg.Keyword + "%' AND Status_int = 1");
+                                rows = global_data.swCatalogtable.Select(column + " like '%" + likeKeyword + "%' AND Status_int = 1");
                             }
                             else if (String.Equals(status.Status_Value, status_install))
                             {
                                 // Install includes code 1, approved (4), and rows with no status
                                 // that do not need approval.
-                                rows = global_data.swCatalogtable.Select(column + " like '%" + arg.Keyword + "%' AND (Status_int = " + status.Status_Value + " OR Status_int = 4 OR ([Status_int] is null AND Approval_req <> 2))");
+                                rows = global_data.swCatalogtable.Select(column + " like '%" + likeKeyword + "%' AND (Status_int = " + status.Status_Value + " OR Status_int = 4 OR ([Status_int] is null AND Approval_req <> 2))");
                             }
                             else if (String.Equals(status.Status_Value, status_raiserequest))
                             {
                                 // A raise request needs Approval_req 2 with status 2 or no status
                                 // yet.
-                                rows = global_data.swCatalogtable.Select(column + " like '%" + arg.Keyword + "%' AND Approval_req = " + status.Status_Value + " AND (Status_int = " + status.Status_Value + " OR [Status_int] is null)");
+                                rows = global_data.swCatalogtable.Select(column + " like '%" + likeKeyword + "%' AND Approval_req = " + status.Status_Value + " AND (Status_int = " + status.Status_Value + " OR [Status_int] is null)");
                             }
                             else
                             {
-                                rows = global_data.swCatalogtable.Select(column + " like '%" + arg.Keyword + "%' AND Status_int = " + status.Status_Value);
+                                rows = global_data.swCatalogtable.Select(column + " like '%" + likeKeyword + "%' AND Status_int = " + status.Status_Value);
                             }
                         }
                         else if (String.Equals(status.Status_Value, status_all) && String.Equals(days.Status_Value, Days_all))
                         {
                             if (String.Equals(apps_filter.Status_Value, Apps_all))
                             {
-                                rows = global_data.swCatalogtable.Select(column + " like '%" + arg.Keyword + "%'");
+                                rows = global_data.swCatalogtable.Select(column + " like '%" + likeKeyword + "%'");
                             }
                             else if (String.Equals(apps_filter.Status_Value, Apps_Latest))
                             {
-                                rows = global_data.swCatalogtable.Select(column + " like '%" + arg.Keyword + "%' AND NewApp = " + 1);
+                                rows = global_data.swCatalogtable.Select(column + " like '%" + likeKeyword + "%' AND NewApp = " + 1);
                             }
                             else if (String.Equals(apps_filter.Status_Value, Updates_Pending))
                             {
                                 // status_all is used as the Status_int value here, so this clause
                                 // matches rows with code 10, code 4, or no status without
                                 // approval.
-                                rows = global_data.swCatalogtable.Select(column + " like '%" + arg.Keyword + "%' AND ButtonCode = " + 1 + " AND (Status_int = "+ status.Status_Value + " OR Status_int = 4 OR ([Status_int] is null AND Approval_req <> 2))");
+                                rows = global_data.swCatalogtable.Select(column + " like '%" + likeKeyword + "%' AND ButtonCode = " + 1 + " AND (Status_int = "+ status.Status_Value + " OR Status_int = 4 OR ([Status_int] is null AND Approval_req <> 2))");
                             }
                             else
                             {
-                                rows = global_data.swCatalogtable.Select(column + " like '%" + arg.Keyword + "%' AND packMode = " + 1);
+                                rows = global_data.swCatalogtable.Select(column + " like '%" + likeKeyword + "%' AND packMode = " + 1);
 
                             }
                         }
@@ -2649,7 +2676,7 @@ namespace selfserviceportal
                             DateTime curdate = DateTime.Now;
                             if(String.Equals(days.Status_Value, Days_all))
                             {
-                                rows = global_data.swCatalogtable.Select(column + " like '%" + arg.Keyword + "%'");
+                                rows = global_data.swCatalogtable.Select(column + " like '%" + likeKeyword + "%'");
                             }
                             else if (String.Equals(days.Status_Value, Days_today))
                             {
@@ -2662,10 +2689,9 @@ namespace selfserviceportal
                                     {
                                         if (item["PackageLongTime"] != null || !item["PackageLongTime"].ToString().Equals(""))
                                         {
-                                            // Contains compares against the keyword as typed
-                                            // against a lower-cased cell value, so a keyword with
-                                            // capitals finds nothing here.
-                                            if (item[column].ToString().ToLower().Contains(arg.Keyword))
+                                            // Contains compares the lower-cased keyword
+                                            // against a lower-cased cell value.
+                                            if (item[column].ToString().ToLower().Contains(arg.Keyword.ToLower()))
                                             {
                                                 // Today means the last 24 hours from now, not the
                                                 // calendar date used by UpdateDaysCount, so the
@@ -2690,7 +2716,7 @@ namespace selfserviceportal
                                         {
                                             if (item["PackageLongTime"] != null || !item["PackageLongTime"].ToString().Equals(""))
                                             {
-                                                if (item[column].ToString().ToLower().Contains(arg.Keyword))
+                                                if (item[column].ToString().ToLower().Contains(arg.Keyword.ToLower()))
                                                 {
                                                 // Relative ranges compare against now minus N days.
                                                 // Example: with N = 3 at Mar 10 14:00, a date parsed
@@ -2713,7 +2739,7 @@ namespace selfserviceportal
                                         {
                                             if (item["PackageLongTime"] != null || !item["PackageLongTime"].ToString().Equals(""))
                                             {
-                                                if (item[column].ToString().ToLower().Contains(arg.Keyword))
+                                                if (item[column].ToString().ToLower().Contains(arg.Keyword.ToLower()))
                                                 {
                                                     bool booll = DateTime.Parse(item["PackageLongTime"].ToString()) > DateTime.Now.AddDays(-7);
                                                     if (booll)
@@ -2733,7 +2759,7 @@ namespace selfserviceportal
                                         {
                                             if (item["PackageLongTime"] != null || !item["PackageLongTime"].ToString().Equals(""))
                                             {
-                                                if (item[column].ToString().ToLower().Contains(arg.Keyword))
+                                                if (item[column].ToString().ToLower().Contains(arg.Keyword.ToLower()))
                                                 {
                                                 bool booll = DateTime.Parse(item["PackageLongTime"].ToString()) > DateTime.Now.AddDays(-15);
                                                     if (booll)
@@ -2753,7 +2779,7 @@ namespace selfserviceportal
                                         {
                                             if (item["PackageLongTime"] != null || !item["PackageLongTime"].ToString().Equals(""))
                                             {
-                                                if (item[column].ToString().ToLower().Contains(arg.Keyword))
+                                                if (item[column].ToString().ToLower().Contains(arg.Keyword.ToLower()))
                                                 {
                                                 bool booll = DateTime.Parse(item["PackageLongTime"].ToString()) > DateTime.Now.AddDays(-30);
                                                     if (booll)
@@ -2769,7 +2795,7 @@ namespace selfserviceportal
                         }
                         else
                         {
-                            rows = global_data.swCatalogtable.Select(column + " like '%" + arg.Keyword + "%'");
+                            rows = global_data.swCatalogtable.Select(column + " like '%" + likeKeyword + "%'");
                         }
                         // Searching here refreshes the datagrid , so clear all rows here
                         softwarecatalogGrid.Items.Clear();
