@@ -417,6 +417,7 @@ namespace EncryptionManager
             DispatcherTimer timer = new DispatcherTimer();
             timer.Interval = TimeSpan.FromMinutes(30);
             timer.Tick += TimerTick;
+            this.Closed += (s, args) => { timer.Stop(); timer.Tick -= TimerTick; };
             timer.Start();
         }
         

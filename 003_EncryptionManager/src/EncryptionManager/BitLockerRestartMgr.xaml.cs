@@ -184,8 +184,8 @@ namespace EncryptionManager
 
         #region IDisposable Support
         /// <summary>
-        /// Each window starts one timer in its constructor; the timer is never stopped when the
-        /// window closes early.
+        /// Each window starts one timer in its constructor; the timer is stopped when the window
+        /// closes.
         /// </summary>
         private void StartCloseTimer()
         {
@@ -197,6 +197,7 @@ namespace EncryptionManager
             };
 
             timer.Tick += TimerTick;
+            this.Closed += (s, args) => { timer.Stop(); timer.Tick -= TimerTick; };
             timer.Start();
         }
 
