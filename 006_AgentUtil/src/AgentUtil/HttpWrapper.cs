@@ -41,8 +41,8 @@ namespace AgentUtil
         }
 
         /// <summary>
-        /// Has a side effect: it clears GlobalVariables.isProxyEnabled when any of server, user or
-        /// password is missing. Callers read that flag only after calling this, so the returned
+        /// Has a side effect: it clears GlobalVariables.isProxyEnabled when the server is missing;
+        /// the user name and password are optional. Callers read that flag only after calling this, so the returned
         /// params and the flag agree.
         /// </summary>
         private static ProxyParams GetProxyParams()
@@ -53,9 +53,7 @@ namespace AgentUtil
             {
                 if(GlobalVariables.isProxyEnabled == true)
                 {
-                    if(!String.IsNullOrEmpty(GlobalVariables.ProxyPassword) &&
-                        !String.IsNullOrEmpty(GlobalVariables.ProxyServer) &&
-                        !String.IsNullOrEmpty(GlobalVariables.ProxyUserName))
+                    if(!String.IsNullOrEmpty(GlobalVariables.ProxyServer))
                     {
                         GlobalVariables.isProxyEnabled = true;
                         proxyParams.ProxyPassword = GlobalVariables.ProxyPassword;

@@ -196,6 +196,23 @@ namespace AgentClientApps.Tests.AgentUtilTests
         }
 
         [Fact]
+        public void AProxyWithoutCredentialsStillCarriesTheRequests()
+        {
+            using (DCProxyFinderTests.LoopbackProxy proxy = new DCProxyFinderTests.LoopbackProxy("HTTP/1.1 200 OK"))
+            {
+                PointAt("dcserver.corp.local");
+                GlobalVariables.serverPort = "8020";
+                GlobalVariables.isProxyEnabled = true;
+                GlobalVariables.ProxyServer = "127.0.0.1:" + proxy.Port;
+                GlobalVariables.ProxyUserName = GlobalVariables.ProxyPassword = "";
+
+                string data = "";
+                Assert.True(HttpWrapper.InternetGetData(HttpWrapper.GetUrl("agent/policy"), ref data));
+                Assert.StartsWith("GET http://dcserver.corp.local:8020/", proxy.RequestLine);
+            }
+        }
+
+        [Fact]
         public void AnUnreachableServerIsSkippedForTheNextInTheList()
         {
             using (LoopbackHttpServer server = new LoopbackHttpServer())
