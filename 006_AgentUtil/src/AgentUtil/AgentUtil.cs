@@ -324,9 +324,12 @@ namespace AgentUtil
             }
             catch (Exception ExceptionPar)
             {
-                // Any other exception leaves the status at OK, unlike UploadString, which sets
-                // BadRequest in that case.
+                // As in UploadString, any other exception is reported as BadRequest with an empty
+                // response.
                 Console.WriteLine("DownloadString : Exception caught : {0}\n{1}", ExceptionPar.Message, ExceptionPar.StackTrace);
+                httpStatus.httpStatusCode = HttpStatusCode.BadRequest;
+                httpStatus.httpStatusDescription = "BadRequest";
+                httpStatus.responseFromServer = string.Empty;
             }
             return httpStatus;
         }

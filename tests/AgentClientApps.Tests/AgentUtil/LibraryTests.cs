@@ -193,6 +193,9 @@ namespace AgentClientApps.Tests.AgentUtilTests
                 string data = "";
                 Assert.False(HttpWrapper.InternetGetData(HttpWrapper.GetUrl("agent/policy"), ref data));
             }
+            PointAt("bad host");
+            string noData = "";
+            Assert.False(HttpWrapper.InternetGetData(HttpWrapper.GetUrl("agent/policy"), ref noData));
         }
 
         [Fact]
