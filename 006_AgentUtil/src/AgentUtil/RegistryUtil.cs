@@ -130,9 +130,9 @@ namespace AgentUtil
                 }
                 // The check goes through Registry.GetValue with a null default. Null therefore
                 // means the value is absent, which stops DeleteValue from throwing on a missing
-                // value. The path was already stripped above, so stripping it again inside
-                // ReadRegistryValue has no effect.
-                if (ReadRegistryValue(registryHive, keyName, valueName, null) == null)
+                // value. The same is32BitCompatible is passed on, so the check reads the key that
+                // was opened above.
+                if (ReadRegistryValue(registryHive, keyName, valueName, null, is32BitCompatible) == null)
                 {
                     LoggerUtil.ErrorLog("DeleteRegistryValue : key : {0} : Value : {1} is not Found", keyName, valueName);
                     return;
