@@ -42,7 +42,7 @@ namespace AgentUtil
         static extern IntPtr LocalFree(IntPtr hMem);
 
 
-        [DllImport("kernel32.dll")]
+        [DllImport("kernel32.dll", EntryPoint = "RtlMoveMemory")]
         public static extern void CopyMemory(
             IntPtr dest, IntPtr src, uint count);
 
@@ -492,7 +492,7 @@ namespace AgentUtil
 
                             WTSQuerySessionInformationW(server, wTS_SESSION_INFO.SessionID, WTSInfoClass.WTSClientProtocolType, out ptrProto, out bytes);
 
-                            Int32 intProtoType = Marshal.ReadInt16(ptrProto);
+                            Int32 intProtoType = ptrProto != IntPtr.Zero ? Marshal.ReadInt16(ptrProto) : -1;
 
                             WTS_PROTOCOL_TYPE protoType = (WTS_PROTOCOL_TYPE)intProtoType;
                             LoggerUtil.DebugLog("GetPhysicallyLoggedOnUserName : Client Protocol Type : {0}", protoType);
