@@ -226,6 +226,7 @@ namespace AgentUtil
                         string serviceName = "";
                         IntPtr serviceNamePtr = GetDeviceProperty(deviceInfoSet, deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum.SPDRP_SERVICE);
                         serviceName = new StringBuilder(IntPtrToString(serviceNamePtr)).ToString();
+                        Marshal.FreeHGlobal(serviceNamePtr);
 
                         // Ports devices are split by driver service: serial and usbser mean COM,
                         // parport means LPT. Any other service leaves the type unknown.
@@ -415,7 +416,7 @@ namespace AgentUtil
 
                 if (!ok)
                 {
-                    // The buffer is not freed before the pointer is cleared on failure.
+                    Marshal.FreeHGlobal(property);
                     property = IntPtr.Zero;
                 }
             }
@@ -732,6 +733,36 @@ namespace AgentUtil
             return Marshal.PtrToStringAuto(intPtr);
         }
 
+        private static string GetDevicePropertyString(SafeDeviceInfoSetHandle handle, DeviceInfoData deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum property)
+        {
+            IntPtr ptr = GetDeviceProperty(handle, deviceInfoData, property);
+            try
+            {
+                return IntPtrToString(ptr);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(ptr);
+            }
+        }
+
+        private static int GetDevicePropertyInt32(SafeDeviceInfoSetHandle handle, DeviceInfoData deviceInfoData, SetupDiGetDeviceRegistryPropertyEnum property)
+        {
+            IntPtr ptr = GetDeviceProperty(handle, deviceInfoData, property);
+            if (ptr == IntPtr.Zero)
+            {
+                return 0;
+            }
+            try
+            {
+                return Marshal.ReadInt32(ptr);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(ptr);
+            }
+        }
+
         #endregion
 
         #region API
@@ -773,10 +804,10 @@ namespace AgentUtil
                 // disks.
                 foreach (DeviceInfoData deviceInfoData in deviceInfoDatas)
                 {
-                    string className = IntPtrToString(GetDeviceProperty(handle, deviceInfoData,
-                        SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CLASS));
-                    string classDescription = Marshal.PtrToStringAuto(GetDeviceProperty(handle, deviceInfoData,
-                        SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC));
+                    string className = GetDevicePropertyString(handle, deviceInfoData,
+                        SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CLASS);
+                    string classDescription = GetDevicePropertyString(handle, deviceInfoData,
+                        SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC);
                     string deviceInstanceId = GetDeviceInstanceId(handle, deviceInfoData);
 
                     if (GetDeviceEnumClass(className, classDescription, deviceInstanceId, deviceInfoData, handle)
@@ -794,10 +825,10 @@ namespace AgentUtil
                 // the portable-device check needs every disk id.
                 foreach (DeviceInfoData deviceInfoData in deviceInfoDatas)
                 {
-                    string className = IntPtrToString(GetDeviceProperty(handle, deviceInfoData,
-                        SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CLASS));
-                    string classDescription = Marshal.PtrToStringAuto(GetDeviceProperty(handle, deviceInfoData,
-                        SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC));
+                    string className = GetDevicePropertyString(handle, deviceInfoData,
+                        SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CLASS);
+                    string classDescription = GetDevicePropertyString(handle, deviceInfoData,
+                        SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC);
                     string deviceInstancePath = GetDeviceInstanceId(handle, deviceInfoData);
                     int deviceTypeId = GetDeviceEnumClass(className, classDescription,
                         deviceInstancePath, deviceInfoData, handle);
@@ -840,12 +871,10 @@ namespace AgentUtil
 
                         if (!skipDevice)
                         {
-                            // ReadInt32 reads from the returned pointer. If the property cannot be
-                            // read, GetDeviceProperty returns IntPtr.Zero, and the read then
-                            // throws. The outer catch logs it and ends the whole scan, and the
-                            // devices found so far are returned.
-                            int configFlags = Marshal.ReadInt32(GetDeviceProperty(handle, deviceInfoData,
-                            SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CONFIGFLAGS));
+                            // A property that cannot be read gives 0, so the device is still
+                            // listed.
+                            int configFlags = GetDevicePropertyInt32(handle, deviceInfoData,
+                            SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CONFIGFLAGS);
 
                             if (configFlagsToCompare == (int)DevconfigFlagsEnum.EM_CONFIGFLAGS_UNKNOWN
                                 || configFlags == configFlagsToCompare)
@@ -867,13 +896,13 @@ namespace AgentUtil
 
                                 string deviceTypeStr = GetDeviceTypeStringFromEnum(deviceTypeId);
                                 string deviceName = string.Empty;
-                                deviceName = Marshal.PtrToStringAuto(GetDeviceProperty(handle, deviceInfoData,
-                                    SetupDiGetDeviceRegistryPropertyEnum.SPDRP_FRIENDLYNAME));
+                                deviceName = GetDevicePropertyString(handle, deviceInfoData,
+                                    SetupDiGetDeviceRegistryPropertyEnum.SPDRP_FRIENDLYNAME);
 
                                 if (string.IsNullOrEmpty(deviceName))
                                 {
-                                    deviceName = Marshal.PtrToStringAuto(GetDeviceProperty(handle, deviceInfoData,
-                                        SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC));
+                                    deviceName = GetDevicePropertyString(handle, deviceInfoData,
+                                        SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC);
                                 }
 
                                 if (string.IsNullOrEmpty(deviceName))
@@ -983,14 +1012,13 @@ namespace AgentUtil
 
                     if (string.Compare(deviceInstanceId, deviceInstancePathToCompare, true) == 0)
                     {
-                        // Same read as in the list scan: an unreadable property throws here and
-                        // null is returned.
-                        int configFlags = Marshal.ReadInt32(GetDeviceProperty(handle, deviceInfoData,
-                            SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CONFIGFLAGS));
-                        string className = IntPtrToString(GetDeviceProperty(handle, deviceInfoData,
-                            SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CLASS));
-                        string classDescription = Marshal.PtrToStringAuto(GetDeviceProperty(handle, deviceInfoData,
-                            SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC));
+                        // Same read as in the list scan: an unreadable property gives 0.
+                        int configFlags = GetDevicePropertyInt32(handle, deviceInfoData,
+                            SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CONFIGFLAGS);
+                        string className = GetDevicePropertyString(handle, deviceInfoData,
+                            SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CLASS);
+                        string classDescription = GetDevicePropertyString(handle, deviceInfoData,
+                            SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC);
                         int deviceTypeId = GetDeviceEnumClass(className, classDescription,
                             deviceInstanceId, deviceInfoData, handle);
 
@@ -1010,13 +1038,13 @@ namespace AgentUtil
 
                             string deviceTypeStr = GetDeviceTypeStringFromEnum(deviceTypeId);
                             string deviceName = string.Empty;
-                            deviceName = Marshal.PtrToStringAuto(GetDeviceProperty(handle, deviceInfoData,
-                                SetupDiGetDeviceRegistryPropertyEnum.SPDRP_FRIENDLYNAME));
+                            deviceName = GetDevicePropertyString(handle, deviceInfoData,
+                                SetupDiGetDeviceRegistryPropertyEnum.SPDRP_FRIENDLYNAME);
 
                             if (string.IsNullOrEmpty(deviceName))
                             {
-                                deviceName = Marshal.PtrToStringAuto(GetDeviceProperty(handle, deviceInfoData,
-                                    SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC));
+                                deviceName = GetDevicePropertyString(handle, deviceInfoData,
+                                    SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC);
                             }
 
                             if (string.IsNullOrEmpty(deviceName))
