@@ -226,7 +226,7 @@ namespace agent_troubleshooting_tool
                         // The cloud branch starts Success at 1 and drops it to 0 whenever a
                         // returned block reports ErrorCode 0, and a missing ErrorCode counts as 0.
                         // So Success survives only if every returned block reports a nonzero code.
-                        // The JSON path leaves it at 1.
+                        // The JSON path applies the same rule to the saved codes.
                         Success = 1;
                         string dcname1 = "";
                         string dcserverip = "", CDNserverName = "", CDNPort = "";
@@ -492,6 +492,8 @@ namespace agent_troubleshooting_tool
                             dserver_success_or_failure = global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "Download Server Name", out dserver_name);
                             patchdb1_success_or_failure = global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "Patch DB1 Server Name", out patchdb1_port);
                             patchdb2_success_or_failure = global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "Patch DB2 Server Name", out patchdb2_port);
+                            if (success_or_failure == 0 || cdn_success_or_failure == 0 || dserver_success_or_failure == 0 || patchdb1_success_or_failure == 0 || patchdb2_success_or_failure == 0)
+                                Success = 0;
 
                         }
 
@@ -656,9 +658,8 @@ namespace agent_troubleshooting_tool
                                             // In the DC branch Success counts reachable entries.
                                             // It starts at 0 and grows by 1 for each ErrorCode 1,
                                             // so a single reachable entry makes the overall result
-                                            // Success. Only the live helper path sets these flags;
-                                            // the JSON path leaves Success at 0 and key1 as the
-                                            // first pass set it.
+                                            // Success. The JSON path sets the same flags and count
+                                            // from the saved codes.
                                             if (success_or_failure1 == 1)
                                             {
                                                 Success = Success + success_or_failure1;
@@ -762,6 +763,12 @@ namespace agent_troubleshooting_tool
                         success_or_failure3 = global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "DCServerIPAddress", out res_str3);
                         success_or_failure4 = global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "DCServerFlatName", out res_str4);
                         success_or_failure5 = global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "DCServerSecIPAddress", out res_str5);
+                        success1 = success_or_failure1 == 1;
+                        success2 = success_or_failure2 == 1;
+                        success3 = success_or_failure3 == 1;
+                        success4 = success_or_failure4 == 1;
+                        success5 = success_or_failure5 == 1;
+                        Success = (success1 ? 1 : 0) + (success2 ? 1 : 0) + (success3 ? 1 : 0) + (success4 ? 1 : 0) + (success5 ? 1 : 0);
                         
                     }
 
@@ -1034,6 +1041,7 @@ namespace agent_troubleshooting_tool
                 }
                 catch (Exception ex)
                 {
+                    e.Result = "Failure";
                     Logger.USERMSG(ex.Message);
                 }
             }

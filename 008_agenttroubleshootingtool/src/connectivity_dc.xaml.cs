@@ -864,6 +864,7 @@ namespace agent_troubleshooting_tool
             }
             catch (Exception)
             {
+                e.Result = "Failure";
             }
         }
 

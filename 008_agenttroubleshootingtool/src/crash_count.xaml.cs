@@ -381,6 +381,7 @@ namespace agent_troubleshooting_tool
             }
             catch (Exception)
             {
+                e.Result = "Failure";
 
             }
 

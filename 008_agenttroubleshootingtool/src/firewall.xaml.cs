@@ -178,7 +178,7 @@ namespace agent_troubleshooting_tool
                     else if (Result == "Failure") { e.Result = "Failure"; Result = null; break; }
                 } while (Result == null);
             }
-            catch (Exception) { }
+            catch (Exception) { e.Result = "Failure"; }
         }
 
         /// <summary>

@@ -200,6 +200,7 @@ namespace agent_troubleshooting_tool
             }
             catch (Exception ex)
             {
+                e.Result = "Failure";
                 Logger.USERMSG(ex.Message);
             }
         }

@@ -173,7 +173,10 @@ namespace agent_troubleshooting_tool
                         #endregion
 
                         // check if user is logged on from local agent or from localsystem
-                        if (Environment.MachineName != Environment.UserDomainName)
+                        // The snapshot's machine name is compared with the domain part of its
+                        // user name, ignoring case.
+                        string snapshot_domain = (uname != null && uname.Contains("\\")) ? uname.Substring(0, uname.IndexOf('\\')) : Environment.UserDomainName;
+                        if (!string.Equals(mname ?? Environment.MachineName, snapshot_domain, StringComparison.OrdinalIgnoreCase))
                         {
                             // A machine name equal to the user's domain name means a local
                             // account, so AD is reported as Disabled rather than failed.

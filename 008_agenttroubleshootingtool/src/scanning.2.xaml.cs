@@ -55,7 +55,8 @@ namespace agent_troubleshooting_tool
 				}
 				global_data.service_status.SyncAdd(value_data, service_status);
 				if (global_data.pmpordc == 1) {
-				service_running=so.get_status("WelreRel UEMS - Remote Control");
+				if (!global_data.IsLoadFromJson)
+				  service_running=so.get_status("WelreRel UEMS - Remote Control");
 				global_data.service_status.SyncAdd("WelreRel UEMS - Remote Control", service_running);
 				}
 				if (global_data.pmpordc == 10001 || global_data.pmpordc == 10002 || global_data.pmpordc == 10003 || global_data.pmpordc == 10004 || global_data.pmpordc == 10005 || global_data.pmpordc == 10004) {
@@ -541,17 +542,17 @@ namespace agent_troubleshooting_tool
 						    global_data.result_summary= result_summary_java_content;
 						}
 						else if( component == null) {
-						    // The summary page is built once and reused from global_data on later
-						    // clicks.
-						    if(global_data.result_summary_obj == null)
+						    // The summary page is built fresh each time, closing the previous
+						    // details page, which may be a component's page.
+						    if(global_data.result_summary_obj != null)
 						    {
+						    	global_data.result_summary=null;
+							global_data.result_summary_obj.Close();
+						    }
 						     result_summary_java = new details();
 						     global_data.result_summary_obj = result_summary_java;
 						     result_summary_java_content = result_summary_java.Content;
 						     global_data.result_summary= result_summary_java_content;
-						   }
-						    else
-						     result_summary_java_content=global_data.result_summary;
 						}
                                                 // The page currently in the frame is saved so the
                                                 // home button can restore it.

@@ -518,6 +518,7 @@ namespace agent_troubleshooting_tool
             }
             catch (Exception ex)
             {
+                e.Result = "Failure";
                 Logger.USERMSG(ex.Message);
             }
         }
@@ -760,6 +761,7 @@ namespace agent_troubleshooting_tool
             }
             catch (Exception ex)
             {
+                e.Result = "Failure";
                 Logger.USERMSG(ex.Message);
             }
         }

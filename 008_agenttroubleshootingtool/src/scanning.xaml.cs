@@ -301,12 +301,14 @@ namespace agent_troubleshooting_tool
                         {
                             Logger.USERMSG("Loading DC Cloud connectivity results from JSON.");
                             // On this path only the codes and error strings are loaded from the
-                            // saved results. The names and ret_value are left as reset above.
+                            // saved results. The names are left as reset above, and a saved code 0
+                            // fails the check as on the live path.
                             ret_valueDC_tcp = agent_troubleshooting_tool.global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "DCServerName", out errMsg_tcp);
                             ret_valueDCCDN_tcp = agent_troubleshooting_tool.global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "CDN Server Name", out errMsg_tcpCDN);
                             ret_valueDownload_tcp = agent_troubleshooting_tool.global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "Download Server Name", out dlErrorString_defined);
                             ret_valueDCPatch1_tcp = agent_troubleshooting_tool.global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "Patch DB1 Server Name", out strErrorPatch1);
                             ret_valueDCPatch2_tcp = agent_troubleshooting_tool.global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "Patch DB2 Server Name", out strErrorPatch2);
+                            if (ret_valueDC_tcp == 0 || ret_valueDCCDN_tcp == 0 || ret_valueDownload_tcp == 0 || ret_valueDCPatch1_tcp == 0 || ret_valueDCPatch2_tcp == 0) ret_value = 0;
                         }
                         if (!string.IsNullOrEmpty(inCloudDC) && !http_dcbw.CancellationPending)
                         {
@@ -539,13 +541,14 @@ namespace agent_troubleshooting_tool
                             Logger.USERMSG("Loading DC connectivity results from JSON.");
 
 
-                            // Only the codes and error strings are loaded here; ret_value keeps
-                            // its starting 0.
+                            // Only the codes and error strings are loaded here; ret_value counts
+                            // the saved codes 1, as on the live path.
                             ret_value_URLAccess = agent_troubleshooting_tool.global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "DCLastAccessName", out errString_URLAccess);
                             retvalue_serveraddress = agent_troubleshooting_tool.global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "DCServerName", out errString_serveraddress);
                             retvalue_serveripaddress = agent_troubleshooting_tool.global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "DCServerIPAddress", out errString_serveripaddress);
                             retvalue_Dlflatname = agent_troubleshooting_tool.global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "DCServerFlatName", out errString_Dlflatname);
                             retvalue_Dlsecip = agent_troubleshooting_tool.global_data.getRetValandError("Endpoint_Central_Server_Connectivity", "DCServerSecIPAddress", out errString_Dlsecip);
+                            ret_value = (ret_value_URLAccess == 1 ? 1 : 0) + (retvalue_serveraddress == 1 ? 1 : 0) + (retvalue_serveripaddress == 1 ? 1 : 0) + (retvalue_Dlflatname == 1 ? 1 : 0) + (retvalue_Dlsecip == 1 ? 1 : 0);
 
                         }
                         if (!string.IsNullOrEmpty(lastAccessName) && !http_dcbw.CancellationPending)
@@ -724,6 +727,7 @@ namespace agent_troubleshooting_tool
                 }
                 catch (System.Exception ex)
                 {
+                    e.Result = "Failure";
                     Logger.USERMSG(ex.Message);
                 }
             }

@@ -263,6 +263,7 @@ namespace agent_troubleshooting_tool
             }
             catch (Exception ex)
             {
+                e.Result = "Failure";
                 global_data.errors["agent"] = ex.Message;
             }
         } 

@@ -321,6 +321,7 @@ namespace agent_troubleshooting_tool
             }
             catch (Exception)
             {
+                e.Result = "Failure";
             }
         }
 
