@@ -184,14 +184,15 @@ namespace selfserviceportal
             // do not count toward the 255 characters.
             if(textRange.Text.Trim().Length >= 255)
             {   
-                int pos = 0;
                 // Each pass deletes at most one character before the caret; while nothing is
-                // deleted, the caret walks left by a growing offset (-1, -2, ...) until a
-                // character is removed, so a 255th character typed in the middle is also taken
-                // out.
+                // deleted, the caret walks left one position at a time until a character is
+                // removed, so a 255th character typed in the middle is also taken out.
                 while (reason_content.CaretPosition.DeleteTextInRun(-1) == 0)
                 {
-                    reason_content.CaretPosition = reason_content.CaretPosition.GetPositionAtOffset(pos-=1);
+                    TextPointer previous = reason_content.CaretPosition.GetPositionAtOffset(-1);
+                    if (previous == null)
+                        break;
+                    reason_content.CaretPosition = previous;
                 }
             }
         }

@@ -202,7 +202,7 @@ namespace selfserviceportal
 
             using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(keyName, true))
             {
-                if (key.GetValue("SSPComputerMetaData") != null)
+                if (key != null && key.GetValue("SSPComputerMetaData") != null)
                 {
                     key.DeleteValue("SSPComputerMetaData");
                 }
@@ -2458,11 +2458,15 @@ namespace selfserviceportal
                 // notifications are expected to alternate one to one.
                 string lastactivecolld = global_data.resetqueue.Dequeue();
                 dclogger.InfoLog("ResetWorker_DoWork : Resetting progress for unique ID  : " + lastactivecolld);
-                // Data is reloaded on this background thread. Only the grid and combo work is
-                // marshalled to the UI thread.
-                swcataloglist.Clear();
-                loadSWcatalogdata();
-                LoadDatatoList();
+                // The data is reloaded on the UI thread, so the grid and the filters never read
+                // it while it is being refilled.
+                this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
+                () =>
+                {
+                    swcataloglist.Clear();
+                    loadSWcatalogdata();
+                    LoadDatatoList();
+                }));
 
                 // Start the time-consuming operation.
                 if (lastactivecolld != null)
@@ -2523,14 +2527,14 @@ namespace selfserviceportal
                 dclogger.InfoLog("TableupdateWorker_DoWork : waiting for Updatecatalognotify");
                 global_data.Updatecatalognotify.WaitOne();
                 dclogger.InfoLog("TableupdateWorker_DoWork:  Updatecatalognotify event received ");
-                swcataloglist.Clear();
-                global_data.swListtable.Clear();
-                global_data.swHistorytable.Clear();
-                loadSWcatalogdata();
-                LoadDatatoList();
                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
                 () =>
                 {
+                    swcataloglist.Clear();
+                    global_data.swListtable.Clear();
+                    global_data.swHistorytable.Clear();
+                    loadSWcatalogdata();
+                    LoadDatatoList();
 
                     //reloads the filter search drop down values
                     InitializeFilterSearchDropDown(1);
@@ -2562,16 +2566,16 @@ namespace selfserviceportal
                     dclogger.InfoLog(ex1.Message);
                 }
                 dclogger.InfoLog("TableupdateWorker_DoWork:  Updatecatalognotify event set ");
-                //push approved packages to installation queue
-                foreach (System.Data.DataRow row in global_data.swCatalogtable.Select("Status_int = 4"))
-                {
-                    var CatalogData = (global_data.swCatalog)GetdataItem(row, new global_data.swCatalog());
-
-                    global_data.installqueue.Enqueue(CatalogData.PackID_ConfigType);
-                }
                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
                 () =>
                 {
+                    //push approved packages to installation queue
+                    foreach (System.Data.DataRow row in global_data.swCatalogtable.Select("Status_int = 4"))
+                    {
+                        var CatalogData = (global_data.swCatalog)GetdataItem(row, new global_data.swCatalog());
+
+                        global_data.installqueue.Enqueue(CatalogData.PackID_ConfigType);
+                    }
                     updateGridButtons();
                 }));
             }
@@ -2628,14 +2632,14 @@ namespace selfserviceportal
                 {
                     // On success the whole catalog is reloaded from the files instead of patching
                     // this row, so the status reflects what was saved.
-                    swcataloglist.Clear();
-                    global_data.swListtable.Clear();
-                    global_data.swHistorytable.Clear();
-                    loadSWcatalogdata();
-                    LoadDatatoList();
                     this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
                     () =>
                     {
+                        swcataloglist.Clear();
+                        global_data.swListtable.Clear();
+                        global_data.swHistorytable.Clear();
+                        loadSWcatalogdata();
+                        LoadDatatoList();
                         //reloads the filter search drop down values
                         InitializeFilterSearchDropDown(1);
                     }));
