@@ -449,8 +449,7 @@ namespace AgentUtil
                     // later code on this thread would keep acting as that user.
                     if (ProcessUtil.ImpersonateLoggedOnUser(dcProcessToken))
                     {
-                        // 983103 is KEY_ALL_ACCESS.
-                        ProcessUtil.RegOpenCurrentUser(983103, out phkResult);
+                        ProcessUtil.RegOpenCurrentUser(KEY_ALL_ACCESS, out phkResult);
                         ProcessUtil.RevertToSelf();
                     }
                     else
