@@ -85,8 +85,14 @@ namespace AgentUtil
                     using (allowOnlyOneApptoWrite)
                     {
                         allowOnlyOneApptoWrite.WaitOne();
-                        System.IO.File.AppendAllText(logFilePath, logstr);
-                        allowOnlyOneApptoWrite.ReleaseMutex();
+                        try
+                        {
+                            System.IO.File.AppendAllText(logFilePath, logstr);
+                        }
+                        finally
+                        {
+                            allowOnlyOneApptoWrite.ReleaseMutex();
+                        }
                     }
                 }
             }
@@ -110,8 +116,14 @@ namespace AgentUtil
                     using (allowOnlyOneApptoWrite)
                     {
                         allowOnlyOneApptoWrite.WaitOne();
-                        System.IO.File.AppendAllText(logFilePath, logstr);
-                        allowOnlyOneApptoWrite.ReleaseMutex();
+                        try
+                        {
+                            System.IO.File.AppendAllText(logFilePath, logstr);
+                        }
+                        finally
+                        {
+                            allowOnlyOneApptoWrite.ReleaseMutex();
+                        }
                     }
                 }
             }
@@ -135,8 +147,14 @@ namespace AgentUtil
                     using (allowOnlyOneApptoWrite)
                     {
                         allowOnlyOneApptoWrite.WaitOne();
-                        System.IO.File.AppendAllText(logFilePath, logstr);
-                        allowOnlyOneApptoWrite.ReleaseMutex();
+                        try
+                        {
+                            System.IO.File.AppendAllText(logFilePath, logstr);
+                        }
+                        finally
+                        {
+                            allowOnlyOneApptoWrite.ReleaseMutex();
+                        }
                     }
                 }
             }
@@ -199,44 +217,50 @@ namespace AgentUtil
                         using (allowOnlyOneApptoWrite)
                         {
                             allowOnlyOneApptoWrite.WaitOne();
-
-                            // Only the text before the first '.' is kept as the base name, so
-                            // dotted base names lose their later parts.
-                            string[] strsplit = GlobalVariables.logFileName.Split('.');
-                            string src, dest;
-
-                            // Going from the highest number down ensures each destination is
-                            // already free before its Move, because File.Move throws if the target
-                            // exists.
-                            for (int i = logFileCount - 1; i >= 1; i--)
+                            try
                             {
-                                src = fi.DirectoryName + "\\" + strsplit[0] + i + ".log";
-                                dest = fi.DirectoryName + "\\" + strsplit[0] + (i + 1) + ".log";
+                                // Only the text before the first '.' is kept as the base name, so
+                                // dotted base names lose their later parts.
+                                string[] strsplit = GlobalVariables.logFileName.Split('.');
+                                string src, dest;
 
-                                if (File.Exists(src) == true)
+                                // Going from the highest number down ensures each destination is
+                                // already free before its Move, because File.Move throws if the target
+                                // exists.
+                                for (int i = logFileCount - 1; i >= 1; i--)
                                 {
-                                    // The i == 4 and i == 1..3 checks assume logFileCount is 5.
-                                    // Changing logFileCount alone does not change how many files
-                                    // are kept.
-                                    if (i == 4)
-                                    {
-                                        File.Delete(src);
-                                    }
+                                    src = fi.DirectoryName + "\\" + strsplit[0] + i + ".log";
+                                    dest = fi.DirectoryName + "\\" + strsplit[0] + (i + 1) + ".log";
 
-                                    if ((i == 3) || (i == 2) || (i == 1))
+                                    if (File.Exists(src) == true)
                                     {
-                                        File.Move(src, dest);
+                                        // The i == 4 and i == 1..3 checks assume logFileCount is 5.
+                                        // Changing logFileCount alone does not change how many files
+                                        // are kept.
+                                        if (i == 4)
+                                        {
+                                            File.Delete(src);
+                                        }
+
+                                        if ((i == 3) || (i == 2) || (i == 1))
+                                        {
+                                            File.Move(src, dest);
+                                        }
                                     }
                                 }
+
+                                File.Move(logFilePath, fi.DirectoryName + "\\" + strsplit[0] + 1 + ".log");
+
+                                // An empty current file is recreated right away, so the file path
+                                // exists again after rotation.
+                                FileStream fsx = new FileStream(logFilePath, FileMode.Create, FileAccess.ReadWrite);
+                                fsx.Close();
                             }
-
-                            File.Move(logFilePath, fi.DirectoryName + "\\" + strsplit[0] + 1 + ".log");
-
-                            // An empty current file is recreated right away, so the file path
-                            // exists again after rotation.
-                            FileStream fsx = new FileStream(logFilePath, FileMode.Create, FileAccess.ReadWrite);
-                            fsx.Close();
-                            allowOnlyOneApptoWrite.ReleaseMutex();
+                            finally
+                            {
+                                // Released also when a move fails, so other writers can rotate.
+                                allowOnlyOneApptoWrite.ReleaseMutex();
+                            }
                         }
                     }
                 }

@@ -98,13 +98,19 @@ namespace AgentUtil
                 lock (writeLock) // Using a Lock so that the access to the files can be synchronized
                 {
                     // The mutex is named after the log file, so every process writing the same
-                    // file name shares it. If the append throws, the mutex is not released and the
+                    // file name shares it. If the append throws, the mutex is still released and the
                     // exception reaches the caller.
                     using (Mutex fileMutex = new Mutex(false, GlobalVariables.logFileName))
                     { 
                         fileMutex.WaitOne();
-                        File.AppendAllText(logFilePath, finalstring);
-                        fileMutex.ReleaseMutex();
+                        try
+                        {
+                            File.AppendAllText(logFilePath, finalstring);
+                        }
+                        finally
+                        {
+                            fileMutex.ReleaseMutex();
+                        }
                     }
                 }
             }
@@ -139,10 +145,14 @@ namespace AgentUtil
                     using (System.Threading.Mutex fileMutex = new System.Threading.Mutex(false, GlobalVariables.logFileName))
                     {
                         fileMutex.WaitOne();
-
-                        File.AppendAllText(logFilePath, finalstring);
-
-                        fileMutex.ReleaseMutex();
+                        try
+                        {
+                            File.AppendAllText(logFilePath, finalstring);
+                        }
+                        finally
+                        {
+                            fileMutex.ReleaseMutex();
+                        }
                     }
                 }
                }
@@ -175,8 +185,14 @@ namespace AgentUtil
                     using (System.Threading.Mutex fileMutex = new System.Threading.Mutex(false, GlobalVariables.logFileName))
                     {
                         fileMutex.WaitOne();
-                        File.AppendAllText(logFilePath, finalstring);
-                        fileMutex.ReleaseMutex();
+                        try
+                        {
+                            File.AppendAllText(logFilePath, finalstring);
+                        }
+                        finally
+                        {
+                            fileMutex.ReleaseMutex();
+                        }
                     }
                 }
             }
@@ -249,40 +265,46 @@ namespace AgentUtil
                         using (System.Threading.Mutex fileMutex = new System.Threading.Mutex(false, "FileRotate" + GlobalVariables.logFileName))
                         {
                             fileMutex.WaitOne();
-                            // Only the part before the first "." is used. For example, "agent.log"
-                            // gives backups agent1.log to agent5.log.
-                            string[] fileNameTokens = GlobalVariables.logFileName.Split('.');
-                                                
-                            // Backups are handled from highest to lowest so each rename goes to a
-                            // free name.
-                            for (int i = logFileCount - 1; i >= 1; i--)
+                            try
                             {
-                                string newLogFullPath = fi.DirectoryName + "\\" + fileNameTokens[0] + i.ToString() + ".log";
-                                string targetLogFullPath = fi.DirectoryName + "\\" + fileNameTokens[0] + (i+1).ToString() + ".log";
-                                
-                                if (File.Exists(newLogFullPath))
+                                // Only the part before the first "." is used. For example, "agent.log"
+                                // gives backups agent1.log to agent5.log.
+                                string[] fileNameTokens = GlobalVariables.logFileName.Split('.');
+                                                
+                                // Backups are handled from highest to lowest so each rename goes to a
+                                // free name.
+                                for (int i = logFileCount - 1; i >= 1; i--)
                                 {
-                                    // The deletion and shift numbers are fixed at 4 and 1–3, so
-                                    // they only follow logFileCount at its default of 5.
-                                    if (i == 4) 
+                                    string newLogFullPath = fi.DirectoryName + "\\" + fileNameTokens[0] + i.ToString() + ".log";
+                                    string targetLogFullPath = fi.DirectoryName + "\\" + fileNameTokens[0] + (i+1).ToString() + ".log";
+                                
+                                    if (File.Exists(newLogFullPath))
                                     {
-                                        File.Delete(newLogFullPath); // Deleting the last file (5)
-                                    } 
-                                    if (i == 3 || i == 2 || i == 1)
-                                    {
-                                        File.Move(newLogFullPath, targetLogFullPath);
+                                        // The deletion and shift numbers are fixed at 4 and 1–3, so
+                                        // they only follow logFileCount at its default of 5.
+                                        if (i == 4) 
+                                        {
+                                            File.Delete(newLogFullPath); // Deleting the last file (5)
+                                        } 
+                                        if (i == 3 || i == 2 || i == 1)
+                                        {
+                                            File.Move(newLogFullPath, targetLogFullPath);
+                                        }
                                     }
                                 }
+
+                                // The current log becomes backup 1, and an empty file is created in
+                                // its place.
+                                File.Move(logFilePath, fi.DirectoryName + "\\" + fileNameTokens[0] + "1.log");
+
+                                FileStream fs = new FileStream(logFilePath, FileMode.Create, FileAccess.ReadWrite);
+                                fs.Close();
                             }
-
-                            // The current log becomes backup 1, and an empty file is created in
-                            // its place.
-                            File.Move(logFilePath, fi.DirectoryName + "\\" + fileNameTokens[0] + "1.log");
-
-                            FileStream fs = new FileStream(logFilePath, FileMode.Create, FileAccess.ReadWrite);
-                            fs.Close();
-
-                            fileMutex.ReleaseMutex();
+                            finally
+                            {
+                                // Released also when a move fails, so other writers can rotate.
+                                fileMutex.ReleaseMutex();
+                            }
                         }
 
                     }

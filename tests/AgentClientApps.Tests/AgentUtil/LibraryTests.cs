@@ -50,6 +50,54 @@ namespace AgentClientApps.Tests.AgentUtilTests
                 Assert.Contains("[ ERROR ] Failed to scan report{1}.docx ScanAttachments", File.ReadAllText(folder.Path + "braces.log"));
             }
         }
+
+        /// <summary>
+        /// Runs the failing call on a thread that stays alive until the other thread has had its
+        /// turn (a thread that ends gives up its mutexes), and tells whether that turn ended.
+        /// </summary>
+        private static bool OtherThreadGetsThrough(Action failing, Action other)
+        {
+            using (ManualResetEvent failed = new ManualResetEvent(false))
+            using (ManualResetEvent checkedOther = new ManualResetEvent(false))
+            {
+                Thread holder = new Thread(() => { try { failing(); } catch (Exception) { } failed.Set(); checkedOther.WaitOne(); });
+                holder.Start();
+                failed.WaitOne();
+                Thread next = new Thread(() => { try { other(); } catch (Exception) { } });
+                next.Start();
+                bool through = next.Join(5000);
+                checkedOther.Set();
+                holder.Join();
+                next.Join();
+                return through;
+            }
+        }
+
+        [Fact]
+        public void AWriteOrRotationThatFailsLeavesTheLogToTheOtherThreads()
+        {
+            using (TempFolder folder = new TempFolder())
+            {
+                GlobalVariables.logFilePath = folder.Path;
+                GlobalVariables.logFileName = "shared.log";
+                GlobalVariables.agentLogLevel = 2;
+                LoggerUtil.initialize();
+                string log = folder.Path + "shared.log";
+
+                // A folder standing where the log file goes makes the append throw.
+                File.Delete(log);
+                Directory.CreateDirectory(log);
+                Assert.True(OtherThreadGetsThrough(() => LoggerUtil.InfoLog("lost"), () => { Directory.Delete(log); LoggerUtil.InfoLog("written"); }));
+                Assert.Contains("written", File.ReadAllText(log));
+
+                // A folder standing where the first backup goes makes the rotation's move throw.
+                File.AppendAllText(log, new string('x', (int)LoggerUtil.logFileSize));
+                Directory.CreateDirectory(folder.Path + "shared1.log");
+                Assert.True(OtherThreadGetsThrough(LoggerUtil.RotateLog, () => { Directory.Delete(folder.Path + "shared1.log"); LoggerUtil.RotateLog(); }));
+                LoggerUtil.uninitialize();
+                Assert.True(new FileInfo(folder.Path + "shared1.log").Length > LoggerUtil.logFileSize);
+            }
+        }
     }
 
     public class StringResourceTests
