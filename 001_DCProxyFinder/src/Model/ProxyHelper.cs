@@ -70,10 +70,17 @@ namespace DCProxyFinder.Model {
         [DllImport("advapi32", CharSet = CharSet.Auto)]
         static extern bool ConvertSidToStringSid(IntPtr pSID, [In, Out, MarshalAs(UnmanagedType.LPTStr)] ref string pStringSid);
 
+        [DllImport("advapi32")]
+        private static extern int GetLengthSid(IntPtr pSid);
+
+        [DllImport("advapi32")]
+        private static extern bool CopySid(int nDestinationSidLength, IntPtr pDestinationSid, IntPtr pSourceSid);
+
 
         /// <summary>
-        /// Opens the given process's token with access mask 8 (TOKEN_QUERY) and returns its user
-        /// SID pointer. Returns false if the token cannot be opened or anything throws.
+        /// Opens the given process's token with access mask 8 (TOKEN_QUERY) and returns a copy of
+        /// its user SID, which the caller frees with Marshal.FreeHGlobal. Returns false if the
+        /// token cannot be opened or anything throws.
         /// </summary>
         public static bool DumpUserInfo(IntPtr pToken, out IntPtr SID)
         {
@@ -110,7 +117,11 @@ namespace DCProxyFinder.Model {
                 if (retValue)
                 {
                     tokUser = (TOKEN_USER)Marshal.PtrToStructure(pstr, typeof(TOKEN_USER));
-                    SID = tokUser.User.Sid;
+                    // The SID lies inside pstr, which is freed below: the caller gets a copy of
+                    // its own, to free once read.
+                    int sidLength = GetLengthSid(tokUser.User.Sid);
+                    SID = Marshal.AllocHGlobal(sidLength);
+                    CopySid(sidLength, SID, tokUser.User.Sid);
                 }
                 return retValue;
             }
@@ -138,6 +149,7 @@ namespace DCProxyFinder.Model {
                 if (DumpUserInfo(proc.Handle, out processHandle))
                 {
                     ConvertSidToStringSid(processHandle, ref SID);
+                    Marshal.FreeHGlobal(processHandle);
                 }
 
                 return proc.ProcessName;
@@ -231,6 +243,12 @@ namespace DCProxyFinder.Model {
                                                     .Replace("https://", "")
                                                     .Replace("http://", "")
                                                     .Replace("/", "");
+
+                                // A list per protocol ("http=host:port;https=host:port") gives
+                                // the entry for the server's protocol, else its first entry.
+                                string[] proxyEntries = proxyServer.Split(';');
+                                proxyServer = proxyEntries.FirstOrDefault(entry => entry.StartsWith(Global_Data.gv_serverProtocol.ToLower().Replace("://", "="))) ?? proxyEntries[0];
+                                proxyServer = proxyServer.Substring(proxyServer.IndexOf('=') + 1);
 
                                 string[] proxyServerDetails = proxyServer.Split(':');
                                 if (proxyServerDetails.Length == 2)
