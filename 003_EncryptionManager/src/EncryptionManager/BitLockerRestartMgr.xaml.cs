@@ -214,12 +214,13 @@ namespace EncryptionManager
             timer.Tick -= TimerTick;
             LoggerUtil.InfoLog("BitLockerRestartMgr.Timer : Going to close the window as it crossed 30 mins.");
 
-            // Ensure this runs on the UI thread
+            // Ensure this runs on the UI thread. The result is set before the window closes, so
+            // the caller gets false (restart later).
             Dispatcher.BeginInvoke(new Action(() =>
             {
                  DialogResult = false;
+                 this.Close();
             }));
-            this.Close();
         }
 
         // This code added to correctly implement the disposable pattern.
