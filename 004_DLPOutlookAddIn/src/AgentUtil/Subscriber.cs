@@ -53,11 +53,12 @@ namespace AgentUtil
 
                 DealerAddress = string.Format("inproc://{0}", Guid.NewGuid());
 
-                Thread MessageReceiverThread = new Thread(MessageReceiver);
-                MessageReceiverThread.Start();
-
+                // Cleared before the thread starts, so a signal it gives at once is kept.
                 IsInitializationSuccess = false;
                 InitializationFinishedEvent.Reset();
+
+                Thread MessageReceiverThread = new Thread(MessageReceiver);
+                MessageReceiverThread.Start();
 
                 LoggerUtil.InfoLog("Waiting for intialization to finish...", "Initialize");
 
