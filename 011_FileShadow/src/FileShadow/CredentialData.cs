@@ -80,14 +80,21 @@ namespace FileShadow
             {
                 // The main .json file is tried first and the .json_tmp copy is used only when the
                 // main file gives no object.
-                if (File.Exists(GlobalVariables.agentDirectoryPath + "device\\fs\\C\\" + fileName + ".json"))
+                try
                 {
-                    string data = FileUtil.ConvertFileToString(GlobalVariables.agentDirectoryPath + "device\\fs\\C\\" + fileName + ".json");
-                    data = ClientAuthHandlerUtil.Aes256DecryptS(data);
-                    cD = JsonConvert.DeserializeObject<CredentialData>(data);
+                    if (File.Exists(GlobalVariables.agentDirectoryPath + "device\\fs\\C\\" + fileName + ".json"))
+                    {
+                        string data = FileUtil.ConvertFileToString(GlobalVariables.agentDirectoryPath + "device\\fs\\C\\" + fileName + ".json");
+                        data = ClientAuthHandlerUtil.Aes256DecryptS(data);
+                        cD = JsonConvert.DeserializeObject<CredentialData>(data);
+                    }
                 }
-                // Any exception thrown while reading the main file goes to the catch below, so in
-                // that case the .json_tmp file is never tried.
+                // A main file that cannot be read or parsed (a cut-short write) leaves the
+                // .json_tmp copy to be tried.
+                catch (Exception ex)
+                {
+                    LoggerUtil.ErrorLog("CredentialData.LoadJSON : Exception caught : {0}\n{1}", ex.Message, ex.StackTrace);
+                }
                 if (cD == null && File.Exists(GlobalVariables.agentDirectoryPath + "device\\fs\\C\\" + fileName + ".json_tmp"))
                 {
                     string data = FileUtil.ConvertFileToString(GlobalVariables.agentDirectoryPath + "device\\fs\\C\\" + fileName + ".json_tmp");
