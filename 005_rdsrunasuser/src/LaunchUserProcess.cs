@@ -61,6 +61,9 @@ namespace rdsrunasuser
             {
                 if (args.Length == 4 || args.Length == 5)
                 {
+                    // The exit code stays 1 unless the command starts, so the caller learns of a
+                    // failed launch (a short password argument, wrong credentials, no program).
+                    Environment.ExitCode = 1;
                     bool bNeedCredentials = true;
                     string cmdParameter = "";
                     string commandline = "";
@@ -156,6 +159,7 @@ namespace rdsrunasuser
                         p.StartInfo.Password = pass;     
                     }
                     p.Start();
+                    Environment.ExitCode = 0;
                     if (killThisProcess)
                     {
                         Process current = Process.GetCurrentProcess();
