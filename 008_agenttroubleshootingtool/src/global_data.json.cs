@@ -228,9 +228,10 @@ namespace agent_troubleshooting_tool
 
         /// <summary>
         /// Makes a value fit inside a JSON string. Null or empty input returns "". Backslashes are
-        /// doubled only when the text has no "\\" yet, and quotes are escaped only when it has no
-        /// \" yet. This keeps text that is already escaped from being escaped twice, for example
-        /// user names re-escaped in ReadJson. Line breaks are removed, then one trailing line break
+        /// doubled only when the text holds a lone one (a run of odd length, as in
+        /// "\\server\share"), and quotes are escaped only when it has no \" yet. This keeps text
+        /// that is already escaped from being escaped twice, for example user names re-escaped in
+        /// ReadJson. Line breaks are removed, then one trailing line break
         /// and one trailing comma are trimmed.
         /// </summary>
         public static string FormatData(String data)
@@ -238,7 +239,7 @@ namespace agent_troubleshooting_tool
             if (!String.IsNullOrEmpty(data))
             {
                 data.TrimEnd('\\');
-                if (!data.Contains("\\\\"))
+                if (System.Text.RegularExpressions.Regex.IsMatch(data, @"(?<!\\)(\\\\)*\\(?!\\)"))
                     data = data.Replace(@"\", @"\\");
                 if (!data.Contains("\\\""))
                     data = data.Replace("\"", "\\\"");
