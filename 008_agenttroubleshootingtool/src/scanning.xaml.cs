@@ -684,7 +684,7 @@ namespace agent_troubleshooting_tool
                 {
                     // This must be set before CancelAsync is called, or CancelAsync throws
                     // InvalidOperationException. RunWorkerAsync also throws if http_distbw is still
-                    // busy; that exception ends up in the catch below and is only logged.
+                    // busy; that exception ends up in the catch below, which fails the check.
                     http_distbw.WorkerSupportsCancellation = true;
                     http_distbw.DoWork += http_distbw_DoWork;
                     http_distbw.RunWorkerCompleted += http_distbw_RunCompleted;
