@@ -4,7 +4,6 @@ using System.IO;
 using System.IO.Pipes;
 using System.Linq;
 using System.Management;
-using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Principal;
 using System.Text;
@@ -278,62 +277,6 @@ namespace agent_troubleshooting_tool
             return isSystemSession;
         }
 
-        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-        private struct WINTRUST_FILE_INFO
-        {
-            public uint cbStruct;
-            public string pcwszFilePath;
-            public IntPtr hFile;
-            public IntPtr pgKnownSubject;
-        }
-
-        [StructLayout(LayoutKind.Sequential)]
-        private struct WINTRUST_DATA
-        {
-            public uint cbStruct;
-            public IntPtr pPolicyCallbackData;
-            public IntPtr pSIPClientData;
-            public uint dwUIChoice;
-            public uint fdwRevocationChecks;
-            public uint dwUnionChoice;
-            public IntPtr pFile;
-            public uint dwStateAction;
-            public IntPtr hWVTStateData;
-            public IntPtr pwszURLReference;
-            public uint dwProvFlags;
-            public uint dwUIContext;
-            public IntPtr pSignatureSettings;
-        }
-
-        /// <summary>
-        /// WINTRUST_ACTION_GENERIC_VERIFY_V2: the Authenticode check of a file's signature.
-        /// </summary>
-        private static readonly Guid WINTRUST_ACTION_GENERIC_VERIFY_V2 = new Guid("00AAC56B-CD44-11d0-8CC2-00C04FC295EE");
-
-        [DllImport("wintrust.dll", CharSet = CharSet.Unicode)]
-        private static extern int WinVerifyTrust(IntPtr hwnd, [MarshalAs(UnmanagedType.LPStruct)] Guid pgActionID, ref WINTRUST_DATA pWVTData);
-
-        /// <summary>
-        /// True when the file's embedded signature matches its content and its certificate chains
-        /// to a trusted root. No window is shown (WTD_UI_NONE) and revocation is not looked up.
-        /// </summary>
-        private static bool IsFileSignatureValid(string fileName)
-        {
-            WINTRUST_FILE_INFO fileInfo = new WINTRUST_FILE_INFO { cbStruct = (uint)Marshal.SizeOf(typeof(WINTRUST_FILE_INFO)), pcwszFilePath = fileName };
-            IntPtr pFile = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(WINTRUST_FILE_INFO)));
-            Marshal.StructureToPtr(fileInfo, pFile, false);
-            try
-            {
-                WINTRUST_DATA trustData = new WINTRUST_DATA { cbStruct = (uint)Marshal.SizeOf(typeof(WINTRUST_DATA)), dwUIChoice = 2, dwUnionChoice = 1, pFile = pFile };
-                return WinVerifyTrust(IntPtr.Zero, WINTRUST_ACTION_GENERIC_VERIFY_V2, ref trustData) == 0;
-            }
-            finally
-            {
-                Marshal.DestroyStructure(pFile, typeof(WINTRUST_FILE_INFO));
-                Marshal.FreeHGlobal(pFile);
-            }
-        }
-
         /// <summary>
         /// Checks the file's signing certificate, once its signature is valid for the file's
         /// content. Only the first CN part of the subject is examined, because of the break, and
@@ -362,7 +305,7 @@ namespace agent_troubleshooting_tool
 
                 // The certificate block says nothing of the file's integrity: a file altered
                 // after signing keeps it.
-                if (!IsFileSignatureValid(fileName))
+                if (!AgentUtil.WinTrustUtil.IsFileSignatureValid(fileName))
                 {
                     Logger.USERMSG("Signature not valid for exe : " + fileName);
                     return IsApplicationSigned;
